@@ -657,9 +657,8 @@ public class CharacterEditor : MonoBehaviour
                 break;
         }
 
-		// Price is passed as it is. Whether Controller subtracts it or checks the balance is
-		// decided there.
-		Controller.UpdateCurrency(price);
+		// The price is taken from the points.
+		Controller.UpdateCurrency(-price);
 		UpdateCurrencyText();
 
 		this.purchaseButton.gameObject.SetActive(false);

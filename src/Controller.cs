@@ -983,11 +983,11 @@ public static class Controller {
 
 	public static int GetRewardVideoValue()
 	{
-		return 800;
+		return GetValue(rewardVideoKey);
 	}
 
 	/// <summary>
-	/// GetRewardVideoValue always returns 800, so this always stores 900.
+	/// The reward starts at 200 and grows by 100 with each video, up to 900.
 	/// </summary>
 	public static void UpdateRewardVideoValue()
 	{

@@ -14,7 +14,7 @@ public class UIMessagesPanel : MonoBehaviour
     public Text adShowText;
     public Text instructionsText;
 
-    public Popup familyAskPopup;
+    public TwoButtonPopup familyAskPopup;
 
     public void Init()
     {

@@ -19,12 +19,16 @@ public class UpgradesUI : BaseUIPanel
     }
 
     /// <summary>
-    /// Always returns true after calling UpdateCurrency with the price, so the low-currency popup
-    /// branches below are never reached.
+    /// Takes the price when the points cover it; otherwise says no and the low-currency popup
+    /// shows.
     /// </summary>
     bool CanPurchase(int price)
     {
-        Controller.UpdateCurrency(price);
+        if (Controller.GetCurrency() < price)
+        {
+            return false;
+        }
+        Controller.UpdateCurrency(-price);
         return true;
     }
 

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ChildRenderersSelection : MonoBehaviour
+{
+	public SkinnedMeshRenderer[] childRenderers;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Mushroom : MonoBehaviour {
+
+    public void Eat()
+    {
+        Destroy(gameObject);
+    }
+}

@@ -1,0 +1,4 @@
+// Stand-in for the KTUtility library: imported but not used by the game.
+namespace KTUtility
+{
+}

@@ -1,0 +1,9 @@
+// Stand-in for Unity IAP: kinds of product.
+namespace UnityEngine.Purchasing
+{
+    public enum ProductType
+    {
+        Consumable,
+        NonConsumable
+    }
+}
