@@ -209,6 +209,10 @@ public static partial class GameScene
         hud.twoButtonPopup = TwoButtons("twoButtonPopup", hud);
         hud.gameQuitPopup = Make<GameQuit>("gameQuitPopup", hud, false);
         hud.chatPanel = Make<ChatUIPanel>("chat", hud);
+        Button("attack", hud, hud.OnAttackPressed);
+        Button("jump", hud, hud.OnJumpPressed);
+        Button("menuButton", hud, hud.OnMenuPressed);
+        Button("mapButton", hud, canvas.GetComponent<UIHandler>().OnMiniMapPressed);
     }
 
     static UIProgressBar Bar(string name, Component parent)
