@@ -193,6 +193,7 @@ public static partial class GameScene
         editor.purchaseButton = Button("purchaseButton", editor, editor.PurchaseButtonPressed);
         editor.priceText = Make<Text>("priceText", editor.purchaseButton);
         Button("done", editor, editor.DonePressed);
+        Button("close", editor, () => editor.gameObject.SetActive(false));
     }
 
     static void BuildGameUI(GameObject canvas, MenuUI menu)
@@ -213,6 +214,7 @@ public static partial class GameScene
         Button("jump", hud, hud.OnJumpPressed);
         Button("menuButton", hud, hud.OnMenuPressed);
         Button("mapButton", hud, canvas.GetComponent<UIHandler>().OnMiniMapPressed);
+        canvas.GetComponent<UIHandler>().closeButtonObj = Button("closeButton", canvas.transform, hud.OnResumePressed).gameObject;
     }
 
     static UIProgressBar Bar(string name, Component parent)

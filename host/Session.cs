@@ -82,7 +82,7 @@ public class Session
     string Call(string typeName, string method, string[] args)
     {
         string[] parts = typeName.Split('@');
-        Type type = typeof(GameController).Assembly.GetType(parts[0]);
+        Type type = typeof(GameController).Assembly.GetTypes().FirstOrDefault(t => t.Name == parts[0]);
         if (type == null)
         {
             return "no type " + parts[0];

@@ -355,8 +355,12 @@ public class GameController : MonoBehaviour
         });
     }
 
+    /// <summary>
+    /// The menu covers the paused game; its close button resumes it.
+    /// </summary>
     public void MenuPressed()
     {
+        uiController.uIHandler.closeButtonObj.SetActive(true);
         PauseGame(true);
     }
 

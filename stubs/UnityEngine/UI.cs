@@ -39,6 +39,15 @@ namespace UnityEngine.UI
         }
 
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
+
+        // A tap: the listeners run when the button is interactable.
+        public void OnPointerClick(UnityEngine.EventSystems.PointerEventData eventData)
+        {
+            if (interactable)
+            {
+                onClick.Invoke();
+            }
+        }
     }
 
     public class Toggle : Selectable
