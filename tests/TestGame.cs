@@ -38,6 +38,7 @@ public static class TestGame
         // Each test is a new run of the game: what a process keeps starts again.
         typeof(Controller).GetField("isInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         typeof(IAPController).GetField("isInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        typeof(Purchaser).GetField("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Controller.gameModeType = GameModeType.kOffline;
         Controller.isBattlesMode = false;
         GameController.restartType = RestartType.kNone;
