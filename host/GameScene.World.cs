@@ -437,6 +437,7 @@ public static partial class GameScene
     /// <summary>A sound asset of the scene that has no file under Resources/.</summary>
     static AudioClip Clip(string name)
     {
-        return new AudioClip { name = name };
+        // A two-second voice line, as the imported clip would be.
+        return AudioClip.Create(name, 88200, 1, 44100, false);
     }
 }

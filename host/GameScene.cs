@@ -134,7 +134,9 @@ public static partial class GameScene
 
         BuildCharacterEditor(canvas);
         BuildGameUI(canvas, menu);
-        Make<GameOverUI>("gameOver", canvas, false);
+        GameOverUI gameOver = Make<GameOverUI>("gameOver", canvas, false);
+        Button("restart", gameOver, () => gameOver.OnRestartPressed("restart"));
+        Button("exit", gameOver, gameOver.OnExitPressed);
         Make<FadeInFadeOut>("fade", canvas);
     }
 
