@@ -137,6 +137,8 @@ public static partial class GameScene
         GameOverUI gameOver = Make<GameOverUI>("gameOver", canvas, false);
         Button("restart", gameOver, () => gameOver.OnRestartPressed("restart"));
         Button("exit", gameOver, gameOver.OnExitPressed);
+        Button resetBosses = null;
+        resetBosses = Button("resetBosses", gameOver, () => gameOver.OnResetBossesPressed(resetBosses.gameObject));
         Make<FadeInFadeOut>("fade", canvas);
     }
 

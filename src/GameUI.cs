@@ -51,7 +51,7 @@ public class GameUI : BaseUIPanel
     private bool isDrinkButtonPressed = false;
     private bool isEatButtonPressed = false;
     /// <summary>
-    /// Never set false in this class, so hunger always drains each frame.
+    /// Never set false in this class, so hunger and thirst always drain each frame.
     /// </summary>
     private bool canDecreaseMeters = true;
 
@@ -127,13 +127,16 @@ public class GameUI : BaseUIPanel
     }
 
     /// <summary>
-    /// Hunger drops by 0.002 per second: a full meter lasts about 500 seconds.
+    /// Hunger and thirst drop by 0.002 per second: a full meter lasts about 500 seconds. Held,
+    /// the drink button fills thirst at 0.5 per second instead.
     /// </summary>
     void CheckHungerCondition()
     {
         if(canDecreaseMeters)
         {
             hungerSlider.DecrementSliderValue(Time.deltaTime * 0.002f);
+            if (isDrinkButtonPressed) thirstSlider.IncrementCurrentHealth(Time.deltaTime * 0.5f);
+            else thirstSlider.DecrementSliderValue(Time.deltaTime * 0.002f);
         }
     }
 
