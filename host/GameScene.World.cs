@@ -180,6 +180,8 @@ public static partial class GameScene
     /// <summary>Matchmaking with its popup, the online enemies and the food the players share.</summary>
     static void BuildOnline(Transform food)
     {
+        // Energy Bar Toolkit's panel, which draws the bars in the world; leaving a room switches it off.
+        Root("MadPanel").AddComponent<MadPanel>();
         GameObject online = Root("Online");
         MatchMakerPopup popup = Make<MatchMakerPopup>("MatchMakerPopup", online, false);
         popup.timerDuration = 60f;

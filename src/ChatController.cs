@@ -20,6 +20,7 @@ public class ChatController : MonoBehaviour
             if (!sharedInstance)
             {
                 sharedInstance = new GameObject("ChatController").AddComponent<ChatController>();
+                DontDestroyOnLoad(sharedInstance.gameObject);
             }
         }
         return sharedInstance;

@@ -315,8 +315,8 @@ public class NetworkCharacter : Photon.MonoBehaviour {
 				player.TakeDamage ();
 			} else {
 				if (photonView.isMine) {
+					PhotonMatchMaker.localPlayerAttackerId = attackerViewId;
 					bool wasPlayerKilled = player.ApplyDamage (damageValue, true, true);
-					PhotonMatchMaker.localPlayerAttackerId = attackedFromId;
 					if (wasPlayerKilled) {
 						NetworkCharacter attackerPlayer = FindObjectsOfType<NetworkCharacter> ().ToList ()
 							.Where (n => n.photonView.viewID == attackerViewId).FirstOrDefault ();
