@@ -1069,17 +1069,28 @@ public static class Controller {
 		UpdateAttackpgradePrice();
 	}
 
+	/// <summary>
+	/// A string's hash that is the same in every run, so the keys built with it find their values
+	/// again after a restart; the runtime's own string hash changes from run to run.
+	/// </summary>
+	static int StableHash(string text)
+	{
+		int hash = 0;
+		foreach (char c in text)
+		{
+			hash = hash * 31 + c;
+		}
+		return hash;
+	}
+
 	public static void UpdateKills(int type,int units)
 	{
-		// Keys built with string.GetHashCode depend on the runtime's hash for strings, so a
-		// runtime whose string hashing differs reads a different key and sees zero. The same holds
-		// for every GetHashCode-based key in this class.
-		string key = killsKey + killsKey.GetHashCode() + type + type.GetHashCode();
+		string key = killsKey + StableHash(killsKey) + type + type.GetHashCode();
 		SetValue(key,units + GetValue(key));
 	}
 	public static void SetAventureStars(int level,int stars)
 	{
-		string key = levelKey + levelKey.GetHashCode() + level + level.GetHashCode();
+		string key = levelKey + StableHash(levelKey) + level + level.GetHashCode();
 		SetValue(key,stars);
 	}
 
@@ -1090,7 +1101,7 @@ public static class Controller {
 	{
 		if(!IsAdventureUnlocked(level))
 		{
-			string key = levelKey + levelKey.GetHashCode() + level + level.GetHashCode();
+			string key = levelKey + StableHash(levelKey) + level + level.GetHashCode();
 			SetValue(key,-1);
 		}
 	}
@@ -1100,7 +1111,7 @@ public static class Controller {
 	/// </summary>
 	public static bool IsAdventureUnlocked(int level)
 	{
-		string key = levelKey + levelKey.GetHashCode() + level + level.GetHashCode();
+		string key = levelKey + StableHash(levelKey) + level + level.GetHashCode();
 		int star = GetValue(key);
 		if(star != 0 || level == 1)
 		{
@@ -1117,7 +1128,7 @@ public static class Controller {
 	{
 		if(!IsFamilyMemberUnlocked(num))
 		{
-			string key = familyKey + familyKey.GetHashCode() + num + num.GetHashCode();
+			string key = familyKey + StableHash(familyKey) + num + num.GetHashCode();
 			SetValue(key,-1);
 		}
 		return AreAllMatesFound();
@@ -1125,7 +1136,7 @@ public static class Controller {
 
 	public static bool IsFamilyMemberUnlocked(int num)
 	{
-		string key = familyKey + familyKey.GetHashCode() + num + num.GetHashCode();
+		string key = familyKey + StableHash(familyKey) + num + num.GetHashCode();
 		int star = GetValue(key);
 		if(star != 0)
 		{
@@ -1138,13 +1149,13 @@ public static class Controller {
 	{
 		if(!IsFamilyMemberKilled(num))
 		{
-			string key = familyDeathKey + familyDeathKey.GetHashCode() + num + num.GetHashCode();
+			string key = familyDeathKey + StableHash(familyDeathKey) + num + num.GetHashCode();
 			SetValue(key,-1);
 		}
 	}
 	public static bool IsFamilyMemberKilled(int num)
 	{
-		string key = familyDeathKey + familyDeathKey.GetHashCode() + num + num.GetHashCode();
+		string key = familyDeathKey + StableHash(familyDeathKey) + num + num.GetHashCode();
 		int star = GetValue(key);
 		if(star != 0)
 		{
@@ -1161,7 +1172,7 @@ public static class Controller {
 	{
 		if(!IsEnemyClanKilled(num))
 		{
-			string key = enemyClanDeathKey + enemyClanDeathKey.GetHashCode() + num + num.GetHashCode();
+			string key = enemyClanDeathKey + StableHash(enemyClanDeathKey) + num + num.GetHashCode();
 			SetValue(key,-1);
 		}
 		return AreAllEnemyClansDefeated();
@@ -1169,7 +1180,7 @@ public static class Controller {
 
 	public static bool IsEnemyClanKilled(int num)
 	{
-		string key = enemyClanDeathKey + enemyClanDeathKey.GetHashCode() + num + num.GetHashCode();
+		string key = enemyClanDeathKey + StableHash(enemyClanDeathKey) + num + num.GetHashCode();
 		int star = GetValue(key);
 		if(star != 0)
 		{
@@ -1188,7 +1199,7 @@ public static class Controller {
 			// The literal duplicates bossDeathKey; IsBossKilled and ResetBoss build the same
 			// string, so all three must change together or defeats stop being found.
 			string str = "BKDLKas2oepweqwe@@!#@!#_" + type.ToString();
-			string key = str + str.GetHashCode();
+			string key = str + StableHash(str);
 			SetValue(key,-1);
 			CheckForWonGame(Constants.BossCategory.kBossNormal);
 			return AreAllBossesDefeated();
@@ -1200,7 +1211,7 @@ public static class Controller {
 	public static bool IsBossKilled(Constants.EnemyBossType type)
 	{
 		string str = "BKDLKas2oepweqwe@@!#@!#_" + type.ToString();
-		string key = str + str.GetHashCode();
+		string key = str + StableHash(str);
 		int star = GetValue(key);
 		if(star != 0)
 		{
@@ -1216,7 +1227,7 @@ public static class Controller {
 			// The literal duplicates superBossDeathKey and must stay identical in
 			// IsSuperBossKilled and ResetSuperBoss.
 			string str = "SBKDLKao2pe12op21pwqoeqqWEQWOpoppo_" + type.ToString();;
-			string key = str + str.GetHashCode();
+			string key = str + StableHash(str);
 			SetValue(key,-1);
 			CheckForWonGame(Constants.BossCategory.kBossSuper);
 			return AreAllSuperBossesDefeated();
@@ -1228,7 +1239,7 @@ public static class Controller {
 	public static bool IsSuperBossKilled(Constants.EnemyBossType type)
 	{
 		string str = "SBKDLKao2pe12op21pwqoeqqWEQWOpoppo_" + type.ToString();;
-		string key = str + str.GetHashCode();
+		string key = str + StableHash(str);
 		int star = GetValue(key);
 		if(star != 0)
 		{
@@ -1293,7 +1304,7 @@ public static class Controller {
 
 	public static int GetLevelStars(int level)
 	{
-		string key = levelKey + levelKey.GetHashCode() + level + level.GetHashCode();
+		string key = levelKey + StableHash(levelKey) + level + level.GetHashCode();
 		return GetValue(key);
 	}
 
@@ -1347,7 +1358,7 @@ public static class Controller {
 
 	public static int GetKills(int type)
 	{
-		string key = killsKey + killsKey.GetHashCode() + type + type.GetHashCode();
+		string key = killsKey + StableHash(killsKey) + type + type.GetHashCode();
 		return GetValue(key);
 		
 	}
@@ -1644,18 +1655,18 @@ public static class Controller {
 	}
 
 	static void ResetEnemyClan(int num){
-		string key = enemyClanDeathKey + enemyClanDeathKey.GetHashCode() + num + num.GetHashCode();
+		string key = enemyClanDeathKey + StableHash(enemyClanDeathKey) + num + num.GetHashCode();
 		SetValue(key,0);
 	}
 	static void ResetBoss(Constants.EnemyBossType type){
 		string str = "BKDLKas2oepweqwe@@!#@!#_" + type.ToString();
-		string key = str + str.GetHashCode();
+		string key = str + StableHash(str);
 		SetValue(key,0);
 	}
 	
 	static void ResetSuperBoss(Constants.EnemyBossType type){
 		string str = "SBKDLKao2pe12op21pwqoeqqWEQWOpoppo_" + type.ToString();;
-		string key = str + str.GetHashCode();
+		string key = str + StableHash(str);
 		SetValue(key,0);
 	}
 	
