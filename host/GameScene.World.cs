@@ -124,6 +124,13 @@ public static partial class GameScene
         boss.bossType = Constants.EnemyBossType.kBossSpider;
         boss.bossSource = spider.gameObject.AddComponent<AudioSource>();
         boss.bossSource.playOnAwake = false;
+        Enemy clanLeader = EnemyShape(Place("ClanLeader", bosses, new Vector3(-180f, 0f, 180f)), 2f, 250, 60, 300, 600);
+        clanLeader.isColliderTriggerEnemy = true;
+        clanLeader.canColliderTriggerEnemyBeAttacked = true;
+        EnemyClanBoss clan = clanLeader.gameObject.AddComponent<EnemyClanBoss>();
+        clan.enemyClanNumber = 1;
+        clan.bossSource = clanLeader.gameObject.AddComponent<AudioSource>();
+        clan.bossSource.playOnAwake = false;
 
         // Magic finds, switched off in online games and battles.
         GameObject items = Root("MagicItems");
@@ -146,6 +153,9 @@ public static partial class GameScene
         GameObject family = Root("Family");
         FamilyShape(Place("Mate", family, new Vector3(-70f, 0f, -140f), "Family"), 1);
         FamilyShape(Place("Brother", family, new Vector3(140f, 0f, 100f), "Family"), 2);
+        Cub cub = Place("Cub", family, new Vector3(-66f, 0f, -140f)).AddComponent<Cub>();
+        Model(cub.gameObject, out SkinnedMeshRenderer cubSkin);
+        cub.meshRenderers = new[] { cubSkin };
 
         GameObject surprisePoints = Root("SurprisePoints");
         game.surpriseObjectController = surprisePoints.AddComponent<SurpriseObjectController>();

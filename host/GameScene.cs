@@ -194,9 +194,11 @@ public static partial class GameScene
         }).ToArray();
         editor.callButtonSprites = new Sprite[3];
         editor.babyItems = new GameObject[0];
+        editor.canEditBaby = true;
         editor.purchaseButton = Button("purchaseButton", editor, editor.PurchaseButtonPressed);
         editor.priceText = Make<Text>("priceText", editor.purchaseButton);
-        Button("done", editor, editor.DonePressed);
+        // Done closes the editor, which saves the bought choices, and puts them on the characters.
+        Button("done", editor, () => { editor.gameObject.SetActive(false); editor.DonePressed(); });
         Button("close", editor, () => editor.gameObject.SetActive(false));
     }
 
@@ -218,6 +220,16 @@ public static partial class GameScene
         Button("jump", hud, hud.OnJumpPressed);
         Button("menuButton", hud, hud.OnMenuPressed);
         Button("mapButton", hud, canvas.GetComponent<UIHandler>().OnMiniMapPressed);
+        // The spell buttons (shown while their spell has charges) and the family's call button.
+        hud.invincibilityButton = Button("invincibilityButton", hud, hud.OnInvincibilityPressed);
+        hud.healthButton = Button("healthButton", hud, hud.OnHealthPressed);
+        hud.iceBallButton = Button("iceBallButton", hud, hud.OnIceBallPressed);
+        hud.fireballButton = Button("fireballButton", hud, hud.OnFireballPressed);
+        hud.lighteningButton = Button("lighteningButton", hud, hud.OnLighteningPressed);
+        hud.poisonButton = Button("poisonButton", hud, hud.OnPoisonPressed);
+        hud.plasmaButton = Button("plasmaButton", hud, hud.OnPlasmaPressed);
+        hud.superButton = Button("superButton", hud, hud.OnSuperPressed);
+        hud.callButton = Button("callButton", hud, hud.OnCallPressed);
         canvas.GetComponent<UIHandler>().closeButtonObj = Button("closeButton", canvas.transform, hud.OnResumePressed).gameObject;
     }
 

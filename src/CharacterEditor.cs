@@ -603,12 +603,12 @@ public class CharacterEditor : MonoBehaviour
 
 		if ( Controller.IsTexturePurchased(0 , charactersTextureIndexes[0]) )
 		{
-			GameController.SharedController().player.UpdateMaterial( 0 );
+			GameController.SharedController().player.UpdateMaterial( charactersTextureIndexes[0] );
 		}
 
 		if ( Controller.IsTatooPurchased(0 , charactersTatooIndexes[0]) )
 		{
-			GameController.SharedController().player.UpdateTatoo( 0 );
+			GameController.SharedController().player.UpdateTatoo( charactersTatooIndexes[0] );
 		}
 
         PlayButtonClickSound();
