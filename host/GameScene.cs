@@ -37,7 +37,13 @@ public static partial class GameScene
         game.CurrentSkin = "Wolf";
         game.NewEffectYAddValue = 1f;
         game.characterEditorPrefab = PreviewModel();
-        root.AddComponent<SoundManager>();
+        SoundManager sounds = root.AddComponent<SoundManager>();
+        sounds.invincibilityClip = Clip("Invincibility");
+        sounds.healthRefillClip = Clip("Health-Refill");
+        sounds.logTouchClip = Clip("Log-Touch");
+        sounds.clanBossDefeatClip = Clip("Boss-Defeat");
+        sounds.allBossesDefeatClip = Clip("All-Bosses-Defeat");
+        sounds.allClanBossesDefeatClip = Clip("All-Clans-Defeat");
         root.AddComponent<UIController>();
         root.AddComponent<ScoringController>().boardId = "animal_adventure_online";
 

@@ -56,6 +56,7 @@ public class AdventureTests
 
         session.Run("call Button@Canvas/game/invincibilityButton OnPointerClick null");
         Assert.True(Player.isInvincible);
+        Assert.True(GameController.SharedController().GetComponents<AudioSource>()[1].isPlaying);
         Assert.Equal("Invincibility", Player.myRenderer[0].material.name);
 
         // Lightning reaches three times the attack radius; the poison shot bursts on the enemy.
