@@ -109,7 +109,7 @@ public class FamilyMember : MonoBehaviour
             speakSource.volume = Controller.GetSFXValue();
         }
 
-        Invoke("UnRegisterForEvents", 0.25f);
+        Invoke("RegisterForVolumeEvents", 0.25f);
         Invoke("UpdateTexture", 0.25f);
         Invoke("UpdateTatoo", 0.25f);
 

@@ -282,6 +282,7 @@ public class AdventureTests
         session.Run("call Button@Canvas/closeButton OnPointerClick null");
         AudioSource rain = weather.rainEffects[0].GetComponent<AudioSource>();
         Assert.Equal(0.3f, rain.volume, 3);
+        Assert.All(Object.FindObjectsOfType<FamilyMember>(), member => Assert.Equal(0.3f, member.speakSource.volume, 3));
 
         var lightning = Object.FindObjectOfType<DigitalRuby.ThunderAndLightning.ThunderAndLightningScript>();
         AudioSource music = GameController.SharedController().GetComponent<AudioSource>();
