@@ -73,7 +73,6 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, co => co.methodName == methodName); }
         public void StopCoroutine(IEnumerator routine) { Engine.StopCoroutines(this, co => co.root == routine); }
         public void StopCoroutine(Coroutine routine) { Engine.StopCoroutines(this, co => co == routine); }
-        public void StopAllCoroutines() { Engine.StopCoroutines(this, co => true); }
     }
 
     public class YieldInstruction

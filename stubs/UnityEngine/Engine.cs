@@ -510,9 +510,7 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get { return unscaledDelta; } }
         public static float time { get { return (float)elapsed; } }
         public static double timeAsDouble { get { return elapsed; } }
-        public static float unscaledTime { get { return (float)unscaledElapsed; } }
         public static double unscaledTimeAsDouble { get { return unscaledElapsed; } }
-        public static float realtimeSinceStartup { get { return (float)unscaledElapsed; } }
         public static int frameCount { get; private set; }
 
         internal static void BeginFrame(float seconds)

@@ -82,11 +82,5 @@ namespace UnityEngine
             Values().Remove(key);
             Save();
         }
-
-        public static void DeleteAll()
-        {
-            Values().Clear();
-            Save();
-        }
     }
 }
