@@ -96,9 +96,9 @@ public static partial class GameScene
         Resources.Register(game.CurrentSkin + "/Player", onlinePlayer);
 
         // Offline enemies: the generator places them ahead of the player and provokes those that come near.
-        Enemy hyena = EnemyShape(Prefab("Hyena"), 1f, 44, 40, 350, 60);
+        Enemy hyena = EnemyShape(Prefab("Hyena"), Constants.EnemyType.kEnemyHyena, 1f, 44, 40, 350, 60);
         hyena.gameObject.AddComponent<PhysicalIdleMovement>().changeDirectionTime = 4f;
-        Enemy bear = EnemyShape(Prefab("Bear"), 1.3f, 88, 60, 300, 120);
+        Enemy bear = EnemyShape(Prefab("Bear"), Constants.EnemyType.kEnemyBear, 1.3f, 88, 60, 300, 120);
         GameObject generatorObj = Root("EnemyGenerator");
         generatorObj.tag = "EnemyGeneratorTrigger";
         Sphere(generatorObj, 35f);
@@ -116,7 +116,7 @@ public static partial class GameScene
         EnemyAttackNotification notification = bosses.AddComponent<EnemyAttackNotification>();
         notification.notification = Obj("BossAlert", bosses, false);
         notification.showDuration = 3f;
-        Enemy spider = EnemyShape(Place("GiantSpider", bosses, new Vector3(180f, 0f, -180f)), 3f, 400, 80, 300, 1000);
+        Enemy spider = EnemyShape(Place("GiantSpider", bosses, new Vector3(180f, 0f, -180f)), Constants.EnemyType.kEnemySpider, 3f, 400, 80, 300, 1000);
         spider.isColliderTriggerEnemy = true;
         spider.canColliderTriggerEnemyBeAttacked = true;
         EnemyBoss boss = spider.gameObject.AddComponent<EnemyBoss>();
@@ -124,7 +124,7 @@ public static partial class GameScene
         boss.bossType = Constants.EnemyBossType.kBossSpider;
         boss.bossSource = spider.gameObject.AddComponent<AudioSource>();
         boss.bossSource.playOnAwake = false;
-        Enemy clanLeader = EnemyShape(Place("ClanLeader", bosses, new Vector3(-180f, 0f, 180f)), 2f, 250, 60, 300, 600);
+        Enemy clanLeader = EnemyShape(Place("ClanLeader", bosses, new Vector3(-180f, 0f, 180f)), Constants.EnemyType.kEnemyClanLeader, 2f, 250, 60, 300, 600);
         clanLeader.isColliderTriggerEnemy = true;
         clanLeader.canColliderTriggerEnemyBeAttacked = true;
         EnemyClanBoss clan = clanLeader.gameObject.AddComponent<EnemyClanBoss>();
@@ -208,9 +208,9 @@ public static partial class GameScene
         enemies.maxNormalEnemies = 2;
         enemies.giantSpawnPoints = new[] { Place("GiantSpawnPoint1", online, new Vector3(0f, 0f, 150f)).transform };
         enemies.giantSpawnNearerPoints = new[] { Place("GiantSpawnNearerPoint1", online, new Vector3(0f, 0f, 90f)).transform };
-        Resources.Register("NormalEnemies/Enemy_1", OnlineEnemy(EnemyShape(Prefab("Enemy_1"), 1f, 44, 40, 350, 60)));
-        Resources.Register("NormalEnemies/Enemy_2", OnlineEnemy(EnemyShape(Prefab("Enemy_2"), 1.3f, 88, 60, 300, 120)));
-        Resources.Register("GiantBosses/Giant_1", OnlineEnemy(EnemyShape(Prefab("Giant_1"), 2.5f, 300, 80, 300, 800)));
+        Resources.Register("NormalEnemies/Enemy_1", OnlineEnemy(EnemyShape(Prefab("Enemy_1"), Constants.EnemyType.kEnemyHyena, 1f, 44, 40, 350, 60)));
+        Resources.Register("NormalEnemies/Enemy_2", OnlineEnemy(EnemyShape(Prefab("Enemy_2"), Constants.EnemyType.kEnemyBear, 1.3f, 88, 60, 300, 120)));
+        Resources.Register("GiantBosses/Giant_1", OnlineEnemy(EnemyShape(Prefab("Giant_1"), Constants.EnemyType.kEnemySpider, 2.5f, 300, 80, 300, 800)));
         online.AddComponent<NetworkFoodConfigurer>().foodItemsParent = food;
     }
 
@@ -298,7 +298,7 @@ public static partial class GameScene
     }
 
     /// <summary>An enemy's shape: body, model with Idle/Run/Attack/Dead clips, health bar and values.</summary>
-    static Enemy EnemyShape(GameObject go, float scale, int health, int damage, int speed, int reward)
+    static Enemy EnemyShape(GameObject go, Constants.EnemyType type, float scale, int health, int damage, int speed, int reward)
     {
         go.layer = LayerMask.NameToLayer("Enemy");
         go.transform.localScale = Vector3.one * scale;
@@ -307,6 +307,7 @@ public static partial class GameScene
         Animator animator = Model(go, out SkinnedMeshRenderer skin);
         go.AddComponent<EnemyEatTransform>();
         Enemy enemy = go.AddComponent<Enemy>();
+        enemy.type = type;
         enemy.model = animator.gameObject;
         enemy.lineCastEnd = Place("LineCastEnd", go, new Vector3(0f, 0.8f, 2.5f)).transform;
         enemy.energyBar = Bar(go, 2.2f);

@@ -7,7 +7,8 @@ public static class Constants
 
 	public enum GameType { kGameNormal }
 
-	public enum EnemyType { kEnemyNone }
+	// Kill records are kept per type, 1 to 9; the scene's enemies are typed from 1.
+	public enum EnemyType { kEnemyNone, kEnemyHyena, kEnemyBear, kEnemySpider, kEnemyClanLeader }
 
 	public enum ExtraType { kExtraNone, kExtraMate }
 

@@ -123,6 +123,7 @@ public class OfflineTests
         Assert.Contains("game/currencyText: " + enemy.rewardValue + "/1000", screen);
         Assert.Contains("game/levelProgress/fillImage: " + (enemy.rewardValue / 1000f).ToString("0.00"), screen);
         Assert.Contains("game/health/fillImage: 1.00", screen); // a kill refills it
+        Assert.Equal(1, Controller.GetKills((int)enemy.type));
         Assert.Contains("game/eatButton: button", screen);
         Assert.Empty(Engine.Errors);
     }
