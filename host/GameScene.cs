@@ -190,7 +190,7 @@ public static partial class GameScene
             toggle.onValueChanged.AddListener(on => { if (on) editor.OnTypeTogglePressed(); });
         }
 
-        editor.optionToggles = Enumerable.Range(0, 5).Select(i =>
+        editor.optionToggles = Enumerable.Range(0, 6).Select(i =>
         {
             KTToggle option = Make<KTToggle>("option" + i, editor);
             option.gameObject.AddComponent<Toggle>();

@@ -657,7 +657,12 @@ public class CharacterEditor : MonoBehaviour
                 break;
         }
 
-		// The price is taken from the points.
+		if (Controller.GetCurrency() < price)
+		{
+			GameController.SharedController().uiController.uIHandler.menuUI.upgradesUI.ShowLowCurrencyPopup();
+			return;
+		}
+
 		Controller.UpdateCurrency(-price);
 		UpdateCurrencyText();
 

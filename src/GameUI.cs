@@ -127,16 +127,22 @@ public class GameUI : BaseUIPanel
     }
 
     /// <summary>
-    /// Hunger and thirst drop by 0.002 per second: a full meter lasts about 500 seconds. Held,
-    /// the drink button fills thirst at 0.5 per second instead.
+    /// Hunger and thirst drop by 0.002 per second: a full meter lasts about 500 seconds. While
+    /// the player drinks, thirst fills at 0.5 per second instead.
     /// </summary>
     void CheckHungerCondition()
     {
         if(canDecreaseMeters)
         {
             hungerSlider.DecrementSliderValue(Time.deltaTime * 0.002f);
-            if (isDrinkButtonPressed) thirstSlider.IncrementCurrentHealth(Time.deltaTime * 0.5f);
-            else thirstSlider.DecrementSliderValue(Time.deltaTime * 0.002f);
+            if (GameController.SharedController().player.isDrinking)
+            {
+                thirstSlider.IncrementCurrentHealth(Time.deltaTime * 0.5f);
+            }
+            else
+            {
+                thirstSlider.DecrementSliderValue(Time.deltaTime * 0.002f);
+            }
         }
     }
 

@@ -14,6 +14,14 @@ public class Log : MonoBehaviour
 	
 	}
 
+	void OnCollisionEnter(Collision other)
+	{
+		if (other.transform.CompareTag("Player"))
+		{
+			Touch();
+		}
+	}
+
 	public void Touch()
 	{
 		Controller.TouchLog (owner, logNumber, mateNumber);

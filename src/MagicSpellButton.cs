@@ -65,12 +65,14 @@ public class MagicSpellButton : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// Currency is deducted without checking the balance first.
-    /// </summary>
     public void OnPurchasePressed()
     {
-        if(IsUnlocked())
+        if(IsUnlocked() && Controller.GetCurrency() < purchasePrice)
+        {
+            GameController.SharedController().soundManager.PlayButtonClickSound();
+            craftItemsUI.menuUI.upgradesUI.ShowLowCurrencyPopup();
+        }
+        else if(IsUnlocked())
         {
             GameController.SharedController().soundManager.PlayMagicPurchaseSound();
             Controller.UpdateCurrency(-purchasePrice);

@@ -229,11 +229,16 @@ public class AdventureTests
                 Controller.TouchLog(Constants.LogOwner.kOwnerPlayerMate, log, mate);
             }
         }
-        session.Run("call Log@World/Log1 Touch");
+        session.Run("wait 3.1");
+        Player.transform.position = new Vector3(-60f, 0f, 17f);
+        Player.transform.rotation = Quaternion.identity;
+        session.Run("move 0 3");
+        session.Run("wait 1");
+        session.Run("move 0 0");
         string screen = Session.Show();
         Assert.Contains("pointsCollectedUI: Points: 100", screen);
         Assert.Contains("messages/helpText: Your Home Base is Complete!", screen);
-        Assert.StartsWith("no active", session.Run("call Log@World/Log1 Touch"));
+        Assert.Empty(Object.FindObjectsOfType<Log>());
         Assert.Equal(100, Controller.GetCurrency());
     }
 

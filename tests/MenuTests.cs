@@ -37,14 +37,17 @@ public class MenuTests
     }
 
     [Fact]
-    public void AnUnlockedSpellIsBoughtAndALockedOneNamesItsLevel()
+    public void AnUnlockedSpellIsBoughtWithThePointsAndALockedOneNamesItsLevel()
     {
         Session session = TestGame.Start();
-        Controller.UpdateCurrency(1000);
+        Controller.UpdateCurrency(700);
         session.Run("set Canvas/toggles/magicToggle true");
         session.Run("call MagicSpellButton@" + Menu + "magic/kInvincibility OnPurchasePressed");
-        Assert.Contains("magic/kInvincibility/count/countText: 1", Session.Show());
-        Assert.Equal(500, Controller.GetCurrency());
+        session.Run("call MagicSpellButton@" + Menu + "magic/kInvincibility OnPurchasePressed");
+        string screen = Session.Show();
+        Assert.Contains("magic/kInvincibility/count/countText: 1", screen);
+        Assert.Contains("popup/messageText: Not enough Adventure / Points to purchase this item.", screen);
+        Assert.Equal(200, Controller.GetCurrency());
 
         session.Run("call MagicSpellButton@" + Menu + "magic/kIceBall OnPurchasePressed");
         Assert.Contains("popup/messageText: You must achieve level 2 to purchase this item.", Session.Show());
@@ -118,16 +121,32 @@ public class MenuTests
     }
 
     [Fact]
-    public void TheEditorSellsALockedSkinAndKeepsOnlyBoughtChoices()
+    public void TheEditorSellsALockedSkinOrTattooForItsPriceAndKeepsOnlyBoughtChoices()
     {
         Session session = TestGame.Start();
-        Controller.UpdateCurrency(6000);
+        Controller.UpdateCurrency(200);
         session.Run("call MainPageUI OnEditorPressed");
         session.Run("call EventTrigger@Canvas/characterEditor/option2 OnPointerClick null");
         Assert.Contains("purchaseButton/priceText: Unlock with 5000", Session.Show());
         session.Run("call CharacterEditor PurchaseButtonPressed");
-        Assert.Equal(1000, Controller.GetCurrency());
+        string screen = Session.Show();
+        Assert.Contains("popup/messageText: Not enough Adventure / Points to purchase this item.", screen);
+        Assert.Contains("option2/ico_locked", screen);
+        Assert.Equal(200, Controller.GetCurrency());
+
+        Controller.UpdateCurrency(10000);
+        session.Run("call CharacterEditor PurchaseButtonPressed");
+        Assert.Equal(5200, Controller.GetCurrency());
         Assert.DoesNotContain("option2/ico_locked", Session.Show());
+
+        // Tattoo 5 is the first beyond the treasure ones, so it is sold for points.
+        session.Run("set Canvas/characterEditor/types/Tatoo true");
+        session.Run("call EventTrigger@Canvas/characterEditor/option5 OnPointerClick null");
+        Assert.Contains("purchaseButton/priceText: Unlock with 5000", Session.Show());
+        session.Run("call CharacterEditor PurchaseButtonPressed");
+        Assert.Equal(200, Controller.GetCurrency());
+        Assert.True(Controller.IsTatooPurchased(0, 5));
+        Assert.DoesNotContain("option5/ico_locked", Session.Show());
         session.Run("call Button@Canvas/characterEditor/close OnPointerClick null");
         Assert.Equal(2, Controller.GetTextureIndex(0));
 

@@ -173,9 +173,13 @@ public class OfflineTests
         session.Run("wait 0.1");
         Assert.Contains("game/drinkButton: button", Session.Show());
         session.Run("call GameUI OnDrinkButtonPressed");
+        session.Run("wait 0.2");
+        // Swimming on ends the drink, so thirst stops filling while the button is still held.
+        session.Run("move 0 3");
         session.Run("wait 0.5");
+        session.Run("move 0 0");
         session.Run("call GameUI OnDrinkButtonReleased");
-        Assert.Contains("game/thirst/fillImage: 1.00", Session.Show());
+        Assert.Contains("game/thirst/fillImage: 0.90", Session.Show());
         PutPlayer(0f, 0f);
         session.Run("wait 0.1");
         Assert.DoesNotContain("game/drinkButton", Session.Show());
