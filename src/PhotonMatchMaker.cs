@@ -76,7 +76,10 @@ public class PhotonMatchMaker : Photon.PunBehaviour {
         if (shouldJoinLobby) {
             shouldJoinLobby = false;
         }
-        LeaveRoom();
+        if (LeaveRoom())
+        {
+            SceneManager.LoadScene(SceneManager.GetActiveScene().name);
+        }
     }
 
     public void ConnectToServer() {

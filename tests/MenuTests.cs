@@ -176,8 +176,13 @@ public class MenuTests
                 Assert.True(GameController.SharedController().CanInteract);
                 Assert.Contains("Canvas/game/attack: button", Session.Show());
             }
+            // The map hides the main page; the menu after it shows the main page again.
             session.Run("call UIHandler OnMiniMapPressed");
             Assert.False(GameController.SharedController().CanInteract);
+            Assert.DoesNotContain("mainPage", Session.Show());
+            session.Run("call Button@Canvas/closeButton OnPointerClick null");
+            session.Run("call GameUI OnMenuPressed");
+            Assert.Contains("mainPage/gameTitleText", Session.Show());
         }
         finally
         {

@@ -132,7 +132,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void ClosingThePopupInAGameLeavesTheRoom()
+    public void ClosingThePopupInAGameLeavesTheRoomAndReloadsTheScene()
     {
         Session session = TestGame.Start();
         session.Run("call MainPageUI OnOnlineGamePressed");
@@ -143,10 +143,19 @@ public class OnlineTests
         session.Run("call MainPageUI OnOnlineGamePressed");
         session.Run("call MatchMakerPopup OnCloseButtonPressed");
         Assert.Null(PhotonNetwork.room);
-        Assert.False(GameController.SharedController().player);
-        Assert.False(Object.FindObjectOfType<MadPanel>().enabled);
         Assert.Equal(submitted + 1, Leaderboard.Scores.Count);
         chat.OnMessageSubmitted("bye");
         Assert.Equal("", chat.messagesText.text ?? "");
+
+        // The scene was reloaded: the menu is back, with no game to resume, and Online starts a
+        // fresh game.
+        string screen = Session.Show();
+        Assert.Contains("mainPage/gameTitleText: Animal Adventure", screen);
+        Assert.DoesNotContain("Canvas/closeButton", screen);
+        session.Run("call MainPageUI OnOnlineGamePressed");
+        session.Run("wait 4");
+        session.Run("call GameUI OnAttackPressed");
+        Assert.Equal(Constants.PlayerState.kPlayerAttacking, GameController.SharedController().player.State);
+        Assert.Empty(Engine.Errors);
     }
 }

@@ -91,7 +91,7 @@ namespace UnityEngine.UI
             }
         }
 
-        // In a group that may not be left empty, the last toggle on stays on; turning one on turns the others off.
+        // In an active group that may not be left empty, the last active toggle on stays on; turning one on turns the others off.
         void Set(bool value)
         {
             if (on == value)
@@ -99,7 +99,8 @@ namespace UnityEngine.UI
                 return;
             }
             on = value;
-            if (toggleGroup != null && (on || (!toggleGroup.AnyTogglesOn() && !toggleGroup.allowSwitchOff)))
+            if (toggleGroup != null && toggleGroup.isActiveAndEnabled && isActiveAndEnabled
+                && (on || (!toggleGroup.AnyTogglesOn() && !toggleGroup.allowSwitchOff)))
             {
                 on = true;
                 toggleGroup.NotifyToggleOn(this);
@@ -113,6 +114,16 @@ namespace UnityEngine.UI
         internal readonly List<Toggle> toggles = new List<Toggle>();
 
         public bool allowSwitchOff;
+
+        // Shown again with none on, the group turns its first active toggle on.
+        void OnEnable()
+        {
+            Toggle first = toggles.Find(t => t.enabled && t.gameObject.activeInHierarchy);
+            if (!allowSwitchOff && !AnyTogglesOn() && first != null)
+            {
+                first.isOn = true;
+            }
+        }
 
         internal void NotifyToggleOn(Toggle toggle)
         {
