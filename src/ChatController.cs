@@ -40,12 +40,4 @@ public class ChatController : MonoBehaviour
             roomName = null;
         }
     }
-
-    public void SendChatMessage(string message)
-    {
-        if (roomName != null && onMessageReceived != null)
-        {
-            onMessageReceived(Controller.GetUserName(), message);
-        }
-    }
 }

@@ -2,12 +2,11 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// In-game chat panel: lists the messages of the chat room and sends what is typed in its field.
+/// In-game chat panel: lists the messages of the chat room .
 /// </summary>
 public class ChatUIPanel : MonoBehaviour
 {
     public Text messagesText;
-    public InputField messageInputField;
 
     public void RegisterForMessages()
     {
@@ -22,18 +21,6 @@ public class ChatUIPanel : MonoBehaviour
     public void Show(bool show)
     {
         gameObject.SetActive(show);
-    }
-
-    /// <summary>
-    /// Listener of the input field's end edit; empty messages are not sent.
-    /// </summary>
-    public void OnMessageSubmitted(string message)
-    {
-        if (message != null && message != string.Empty)
-        {
-            ChatController.SharedController().SendChatMessage(message);
-            messageInputField.text = string.Empty;
-        }
     }
 
     void OnMessageReceived(string sender, string message)

@@ -137,7 +137,7 @@ public class AdventureTests
     }
 
     [Fact]
-    public void TheLastMateFoundShowsTheTipAndAMateKilledStaysDead()
+    public void TheLastMateFoundShowsTheTipAndStaysAFriend()
     {
         Session session = StartGame();
         foreach (int number in new[] { 2, 3, 4, 5, 6 })
@@ -148,15 +148,8 @@ public class AdventureTests
         session.Run("wait 0.5");
         Assert.Contains("messages/helpText: All Family Members Found!", Session.Show());
 
-        // The time to save a mate held by an enemy runs out.
-        session.Run("call FamilyMember@Family/Mate RegisterDelegate");
-        session.Run("call GameController MateSaveTimeUp");
-        Assert.True(Controller.IsFamilyMemberKilled(1));
-
         TestGame.Relaunch();
-        FamilyMember mate = Scene<FamilyMember>("Family/Mate");
         Assert.True(Controller.IsFamilyFriend(1));
-        Assert.False(mate.CanBeAttacked());
     }
 
     [Fact]

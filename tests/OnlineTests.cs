@@ -54,9 +54,6 @@ public class OnlineTests
         Assert.Equal(Controller.GetStrength(), GameController.SharedController().uiController.healthSlider.CurrentValue);
         Assert.Equal(4, Object.FindObjectsOfType<NetworkEnemy>().Length);
         Assert.Equal(4, Object.FindObjectsOfType<NetworkFood>().Length);
-        ChatUIPanel chat = GameController.SharedController().uiController.chatPanel;
-        chat.OnMessageSubmitted("hi");
-        Assert.Equal("Rex: hi\n", chat.messagesText.text);
 
         session.Run("call GameUI OnJumpPressed");
         Assert.Equal(Constants.PlayerState.kPlayerJumping, player.State);
@@ -137,15 +134,12 @@ public class OnlineTests
         Session session = TestGame.Start();
         session.Run("call MainPageUI OnOnlineGamePressed");
         session.Run("wait 0.1");
-        ChatUIPanel chat = GameController.SharedController().uiController.chatPanel;
         int submitted = Leaderboard.Scores.Count;
         session.Run("call GameUI OnMenuPressed");
         session.Run("call MainPageUI OnOnlineGamePressed");
         session.Run("call MatchMakerPopup OnCloseButtonPressed");
         Assert.Null(PhotonNetwork.room);
         Assert.Equal(submitted + 1, Leaderboard.Scores.Count);
-        chat.OnMessageSubmitted("bye");
-        Assert.Equal("", chat.messagesText.text ?? "");
 
         // The scene was reloaded: the menu is back, with no game to resume, and Online starts a
         // fresh game.

@@ -3,7 +3,7 @@ using UnityEngine;
 
 public static class AdManager
 {
-    public static System.Action RewardVideoCompletion { get; private set; }
+    static System.Action rewardVideoCompletion;
 
     public static void Init()
     {
@@ -23,11 +23,11 @@ public static class AdManager
 
     public static void RegisterRewardVideoCompletion(System.Action onComplete)
     {
-        RewardVideoCompletion = onComplete;
+        rewardVideoCompletion = onComplete;
     }
 
     public static void UnRegisterRewardVideoCompletion()
     {
-        RewardVideoCompletion = null;
+        rewardVideoCompletion = null;
     }
 }

@@ -7,16 +7,9 @@ public class PhotonStream
 
     public bool isWriting { get; private set; }
 
-    public PhotonStream(bool write, object[] incomingData)
+    public PhotonStream(bool write)
     {
         isWriting = write;
-        if (incomingData != null)
-        {
-            foreach (object value in incomingData)
-            {
-                values.Enqueue(value);
-            }
-        }
     }
 
     public void SendNext(object obj)

@@ -1,4 +1,4 @@
-// Stand-in for Unity IAP: the store on a desktop: nothing is paid unless a test asks, restore finds nothing.
+// Stand-in for Unity IAP: the store on a desktop: nothing is paid, restore finds nothing.
 namespace UnityEngine.Purchasing
 {
     internal class FakeStore : IStoreController, IExtensionProvider, IAppleExtensions
@@ -15,20 +15,7 @@ namespace UnityEngine.Purchasing
 
         public void InitiatePurchase(Product product)
         {
-            bool paid = UnityPurchasing.TestPaysNextPurchase;
-            UnityPurchasing.TestPaysNextPurchase = false;
-            UnityUtil.NextFrame(() =>
-            {
-                if (paid)
-                {
-                    product.receipt = "{\"Store\":\"fake\",\"TransactionID\":\"" + System.Guid.NewGuid() + "\",\"Payload\":\"\"}";
-                    listener.ProcessPurchase(new PurchaseEventArgs(product));
-                }
-                else
-                {
-                    listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
-                }
-            });
+            UnityUtil.NextFrame(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined));
         }
 
         public T GetExtension<T>()

@@ -3,9 +3,6 @@ namespace UnityEngine.Purchasing
 {
     public static class UnityPurchasing
     {
-        // Set only by tests: the next purchase is paid and reaches ProcessPurchase with a receipt.
-        public static bool TestPaysNextPurchase;
-
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             FakeStore store = new FakeStore(listener, new ProductCollection(builder.products.ConvertAll(d => new Product(d)).ToArray()));

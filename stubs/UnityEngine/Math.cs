@@ -292,7 +292,6 @@ namespace UnityEngine
     {
         public const float PI = (float)SMath.PI;
         public const float Infinity = float.PositiveInfinity;
-        public const float NegativeInfinity = float.NegativeInfinity;
         public const float Deg2Rad = PI / 180f;
         public const float Rad2Deg = 180f / PI;
 
@@ -306,7 +305,6 @@ namespace UnityEngine
         public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
         public static float Clamp01(float v) { return Clamp(v, 0f, 1f); }
         public static float Floor(float f) { return (float)SMath.Floor(f); }
-        public static float Round(float f) { return (float)SMath.Round(f); }
         public static float Sqrt(float f) { return (float)SMath.Sqrt(f); }
         public static float Pow(float f, float p) { return (float)SMath.Pow(f, p); }
         public static float Repeat(float t, float length) { return Clamp(t - Floor(t / length) * length, 0f, length); }
