@@ -6,7 +6,7 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; private set; }
         public ProductMetadata metadata { get; private set; }
         public bool availableToPurchase { get; private set; }
-        public string receipt { get; internal set; }
+        public string receipt { get; private set; }
 
         internal Product(ProductDefinition definition)
         {
