@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// In-game chat panel: lists the messages of the chat room .
+/// In-game chat panel: lists the messages of the chat room.
 /// </summary>
 public class ChatUIPanel : MonoBehaviour
 {

@@ -128,14 +128,14 @@ public class GameUI : BaseUIPanel
 
     /// <summary>
     /// Hunger and thirst drop by 0.002 per second: a full meter lasts about 500 seconds. While
-    /// the player drinks, thirst fills at 0.5 per second instead.
+    /// the drink button is held and the player drinks, thirst fills at 0.5 per second instead.
     /// </summary>
     void CheckHungerCondition()
     {
         if(canDecreaseMeters)
         {
             hungerSlider.DecrementSliderValue(Time.deltaTime * 0.002f);
-            if (GameController.SharedController().player.isDrinking)
+            if (isDrinkButtonPressed && GameController.SharedController().player.isDrinking)
             {
                 thirstSlider.IncrementCurrentHealth(Time.deltaTime * 0.5f);
             }

@@ -138,6 +138,7 @@ public class OfflineTests
         session.Run("wait 1");
         session.Run("move 0 0");
         Assert.Contains("game/pickUpButton: button", Session.Show());
+        float thirst = Hud.thirstSlider.CurrentValue;
         session.Run("call GameUI OnEatPressed");
         session.Run("wait 1");
         Assert.Contains("game/eatProgressBar/fillImage: 0.5", Session.Show());
@@ -146,6 +147,7 @@ public class OfflineTests
         Assert.Contains("game/hunger/fillImage: 1.00", screen);
         Assert.DoesNotContain("game/eatButton", screen);
         Assert.Null(Find("Mushroom1"));
+        Assert.True(Hud.thirstSlider.CurrentValue <= thirst);
 
         // The next mushroom is carried three steps on and laid down in front.
         PutPlayer(-20f, 43f);
