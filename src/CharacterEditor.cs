@@ -46,7 +46,7 @@ public class CharacterEditor : MonoBehaviour
 	/// than bought with points.
 	/// </summary>
 	public int maxTreastureTatoos = 4;
-	private Vector3 characterInitialAngles = Vector3.zero;
+	private Vector3? characterInitialAngles = null;
 	private string texturePropertyName;
 	private const int texturePurchasePrice = 5000;
 	private const int tatooPurchasePrice = 5000;
@@ -101,13 +101,13 @@ public class CharacterEditor : MonoBehaviour
 			isInitiallyPopuplated = true;
 		}
 		
-		// Zero means not yet captured. The parent's rotation is recorded once, so each opening
+		// Null means not yet captured. The parent's rotation is recorded once, so each opening
 		// starts the model from the same facing.
-		if (characterInitialAngles == Vector3.zero)
+		if (characterInitialAngles == null)
 		{
 			characterInitialAngles = characterAnimator.transform.parent.eulerAngles;
 		}
-		characterAnimator.transform.eulerAngles = characterInitialAngles;
+		characterAnimator.transform.eulerAngles = characterInitialAngles.Value;
 		characterAnimator.enabled = true;
 		characterAnimator.SetTrigger("Idle");
 

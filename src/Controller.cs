@@ -1400,7 +1400,7 @@ public static class Controller {
 
 	public static bool IsMiniTaskCompleted(int taskNumber, int miniTaskNumber)
 	{
-		int val = GetValue(miniTaskKey + taskNumber + miniTaskNumber);
+		int val = GetValue(miniTaskKey + taskNumber + "-" + miniTaskNumber);
 		if(val == 0)
 		{
 			return false;
@@ -1410,7 +1410,7 @@ public static class Controller {
 
 	public static void CompleteMiniTask(int taskNumber,int miniTaskNumber)
 	{
-		SetValue(miniTaskKey + taskNumber + miniTaskNumber,1234);
+		SetValue(miniTaskKey + taskNumber + "-" + miniTaskNumber,1234);
 	}
 
 	/// <summary>

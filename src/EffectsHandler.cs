@@ -206,13 +206,14 @@ public class EffectsHandler : MonoBehaviour
     public void ShowHeartEffect()
 	{
 		// The effect is turned off and on again so its particles and sound restart when it is
-		// retriggered. Each call adds another 4-second hide timer.
+		// retriggered, and an earlier hide timer is replaced by a new 4-second one.
 		if (heartEffect.activeSelf)
 		{
 			heartEffect.SetActive(false);
 		}
 
 		heartEffect.SetActive(true);
+		CancelInvoke("HideHeartEffect");
 		Invoke("HideHeartEffect", 4.0f);
 	}
 
@@ -224,6 +225,7 @@ public class EffectsHandler : MonoBehaviour
         }
 
         this.floorEffect.SetActive(true);
+        CancelInvoke("HideFloorEffect");
         Invoke("HideFloorEffect", 4.0f);
     }
 }

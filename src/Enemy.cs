@@ -53,6 +53,7 @@ public class Enemy : MonoBehaviour
 	[HideInInspector] public bool isBeginAttackSoundPlayed;
 
 	public int damageValue;
+	private int baseDamageValue = -1;
 	public int speed;
 	public int instructionNumber;
 	public float normalModelYPos;
@@ -112,6 +113,10 @@ public class Enemy : MonoBehaviour
 	void OnDestroy()
 	{
 		CancelInvoke();
+		if (GameController.SharedController())
+		{
+			UnRegisterForVolumeEvents();
+		}
 	}
 
 	void OnCollisionEnter(Collision other)
@@ -148,11 +153,11 @@ public class Enemy : MonoBehaviour
 	{
 		if (other.gameObject.CompareTag("Water"))
 		{
-			if (onWaterOnly && state != Constants.EnemyState.kEnemeyChangingForcedDirection)
+			if (onWaterOnly && state != Constants.EnemyState.kEnemeyChangingForcedDirection && state != Constants.EnemyState.kEnemyDead)
 			{
-				// A water-only enemy that leaves the water turns to face back the way it came; the
-				// forced-direction state blocks a second exit from overwriting the target
-				// mid-turn.
+				// A living water-only enemy that leaves the water turns to face back the way it
+				// came; the forced-direction state blocks a second exit from overwriting the
+				// target mid-turn.
 				targetForcedDir = myTransform.forward * -1; 
 				state = Constants.EnemyState.kEnemeyChangingForcedDirection;
 			}
@@ -393,9 +398,12 @@ public class Enemy : MonoBehaviour
 				if (player.GetComponent<NetworkCharacter>())
 				{
 					// Players with a NetworkCharacter take damage through the networked attack
-					// call, tagged with this enemy's view id; the attack lands at half of
-					// damageValue, so 43 deals 21 after integer division.
-					player.GetComponent<NetworkCharacter>().AttackPlayer(player.GetComponent<NetworkCharacter>().photonView, damageValue / 2, GetComponent<NetworkEnemy>().photonView.viewID);
+					// call, tagged with this enemy's view id and sent by the enemy's owner alone;
+					// the attack lands at half of damageValue, so 65 deals 32 after integer division.
+					if (GetComponent<NetworkEnemy>().photonView.isMine)
+					{
+						player.GetComponent<NetworkCharacter>().AttackPlayer(player.GetComponent<NetworkCharacter>().photonView, damageValue / 2, GetComponent<NetworkEnemy>().photonView.viewID);
+					}
 				}
 				else
 				{
@@ -820,6 +828,7 @@ public class Enemy : MonoBehaviour
 			StartCoroutine(TurnOffRenderer());
 		}
 		
+		CancelInvoke("RegisterForVolumeEvents");
 		UnRegisterForVolumeEvents();
 		if (canDrown && isOnWater)
 		{ 
@@ -1117,10 +1126,11 @@ public class Enemy : MonoBehaviour
 		}
 		else
 		{
-		    // Init runs on every spawn, so each call cuts the current damageValue by 35% again;
-		    // 100 becomes 100 - (int)35 = 65, then 65 - (int)22.75 = 43 on the next Init.
-		    var multiplier = damageValue * 0.35f;
-		    damageValue -= (int)multiplier;
+		    // Init runs on every spawn, so the 35% cut is taken from the damage first set: 100
+		    // becomes 100 - (int)35 = 65 on each Init.
+		    if (baseDamageValue < 0) baseDamageValue = damageValue;
+		    var multiplier = baseDamageValue * 0.35f;
+		    damageValue = baseDamageValue - (int)multiplier;
 		}
 		
 		if (ragdollSwitcher != null)
@@ -1220,7 +1230,8 @@ public class Enemy : MonoBehaviour
 			InvokeRepeating("CheckForRemoval", checkInterval, checkInterval);
 		}
 
-		// Volume events are subscribed after a 0.2 second delay; Die unsubscribes again.
+		// Volume events are subscribed after a 0.2 second delay; Die and OnDestroy unsubscribe
+		// again, and Die cancels a subscription still pending.
 		Invoke("RegisterForVolumeEvents", 0.2f);
 		// Components start disabled and the body kinematic, so the enemy stays inert until
 		// EnableComponents(true) is called.

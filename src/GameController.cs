@@ -205,11 +205,6 @@ public class GameController : MonoBehaviour
         effectsHandler.ShowHeartEffect();
     }
 
-    public void RefillWater()
-    {
-        uiController.uIHandler.gameUI.RefillWater();
-    }
-
     public void AskForHelp()
     {
         switch (player.CallFamilyMembers())

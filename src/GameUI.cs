@@ -513,7 +513,8 @@ public class GameUI : BaseUIPanel
     }
 
     /// <summary>
-    /// Hiding clears the pressed flag so the bar cannot keep filling when the button returns.
+    /// Hiding the button while it is held releases it, since its release event would never
+    /// arrive; the bar cannot keep filling when the button returns.
     /// </summary>
     public void ShowEatButton(bool show)
     {
@@ -523,9 +524,9 @@ public class GameUI : BaseUIPanel
             {
                 eatProgressBar.fillAmount = 0f;
             }
-            else
+            else if (isEatButtonPressed)
             {
-                isEatButtonPressed = false;
+                EatButtonReleased();
             }
             eatButton.gameObject.SetActive(show);
         }

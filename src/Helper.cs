@@ -569,8 +569,8 @@ public class Helper : MonoBehaviour
 
 		Ray ray = new Ray (myCollider.bounds.center, Vector3.down);
 		
-		// The last argument is a layer index used as a mask.
-		if(Physics.Raycast(ray, out hit, myCollider.bounds.extents.y * 2, LayerMask.NameToLayer("Terrain")))
+		// The terrain's layer index is shifted into a mask.
+		if(Physics.Raycast(ray, out hit, myCollider.bounds.extents.y * 2, 1 << LayerMask.NameToLayer("Terrain")))
 		{
 			if (hit.transform.tag.Equals ("Terrain")) {
 				// Aligns the ant's up to the ground normal and blends toward it at twice deltaTime

@@ -676,6 +676,7 @@ public class KTPlayer : MonoBehaviour
         {
             eatingObject.GetComponent<Food>().onFoodEaten -= OnFoodEaten;
         }
+        eatingObject = null;
         GameController.SharedController().uiController.ShowEatButton(false);
         GameController.SharedController().uiController.ShowPickUpButton(false);
         GameController.SharedController().uiController.ShowDropDownButton(false);
@@ -1174,7 +1175,7 @@ public class KTPlayer : MonoBehaviour
             {
                 eatingObject.gameObject.SetActive(false);
                 eatingObject.GetComponent<Food>().EatFood();
-                // The object is still set at this point, so this unsubscribe always runs.
+                // OnFoodEaten has already let go of the object, so this unsubscribe is skipped.
                 if (eatingObject != null)
                 {
                     eatingObject.GetComponent<Food>().onFoodEaten -= OnFoodEaten;
@@ -1607,7 +1608,7 @@ public class KTPlayer : MonoBehaviour
             {
                 returnVal = Constants.HelpState.kHelpOn;
             }
-            else if (countNotNull == 4)
+            else if (countNotNull == familyMembers.Count)
             {
                 returnVal = Constants.HelpState.kHelpNoFamily;
             }
@@ -1699,7 +1700,7 @@ public class KTPlayer : MonoBehaviour
             {
                 PlayEatSource();
             }
-            GameController.SharedController().RefillWater();
+            GameController.SharedController().uiController.RefillHunger();
         }
         else if (eatingObject == null)
         {

@@ -547,7 +547,7 @@ public class NetworkCharacter : Photon.MonoBehaviour {
 					if (enemy.State != Constants.EnemyState.kEnemyDead) {
 						enemy.ApplyDamage (damage, photonView.viewID);
 					}
-				} else if (hitColliders [j].gameObject.GetComponent<NetworkCharacter> () != null && photonView.viewID != hitColliders [j].gameObject.GetComponent<NetworkCharacter>().photonView.viewID) {
+				} else if (photonView.isMine && hitColliders [j].gameObject.GetComponent<NetworkCharacter> () != null && photonView.viewID != hitColliders [j].gameObject.GetComponent<NetworkCharacter>().photonView.viewID) {
 						AttackPlayer (hitColliders [j].gameObject.GetComponent<NetworkCharacter> ().photonView, damage, photonView.viewID);
 				}
 			}

@@ -97,6 +97,9 @@ public class NetworkEnemy : Photon.MonoBehaviour {
 		CheckToSetupReferences ();
 
         PhotonView pv = PhotonView.Find(viewId);
+        if (pv == null) {
+            return;
+        }
 
 		KTPlayer player = pv.GetComponent<KTPlayer>();
 		enemyActions.Provoked (player, isForced);

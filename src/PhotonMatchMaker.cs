@@ -107,9 +107,11 @@ public class PhotonMatchMaker : Photon.PunBehaviour {
 		if (neededPlayers > 1) {
 			playerWord = "Players";		
 		}
-        matchMakerPopup.Show("Joined Game. Waiting for " + neededPlayers + " more " + playerWord + "!");
-        matchMakerPopup.ShowLeaveButton(true);
-        matchMakerPopup.ShowCloseButton(false);
+        if (!isGameInProgress) {
+            matchMakerPopup.Show("Joined Game. Waiting for " + neededPlayers + " more " + playerWord + "!");
+            matchMakerPopup.ShowLeaveButton(true);
+            matchMakerPopup.ShowCloseButton(false);
+        }
 		if (playerCount == PhotonMatchMaker.maxPlayers) {
 			PhotonNetwork.room.IsOpen = false;
 		}

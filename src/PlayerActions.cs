@@ -111,9 +111,7 @@ public class PlayerActions : MonoBehaviour {
 		particleObj.gameObject.SetActive(false);
 		// Test Logic
 		int fireBreathDamage = (int)((float)fireBallDamageValue * Controller.GetStaminaPoints () * 1f);
-		// Radius and layer are read from the shared controller's player rather than this player's
-		// own fields.
-		Collider[] hitColliders = Physics.OverlapSphere (GetComponent<Collider>().bounds.center, GameController.SharedController().player.attackRadius * 3, GameController.SharedController().player.onlineEnemyLayer.value);
+		Collider[] hitColliders = Physics.OverlapSphere (GetComponent<Collider>().bounds.center, player.attackRadius * 3, player.onlineEnemyLayer.value);
 		if(onApplyFireBallEffect!=null)
 		{
 			onApplyFireBallEffect(hitColliders,fireBreathDamage);
@@ -423,12 +421,13 @@ public class PlayerActions : MonoBehaviour {
 
 		ShootParticleEffect obj = (ShootParticleEffect)Instantiate (player.poisonEffectPrefab,player.faceTransform.position,Quaternion.identity);
 		obj.effectChildTransform.rotation = player.transform.rotation;
+		// The damage is taken at release, so a later plasma or super cast does not change the
+		// damage of effects still flying.
+		int damage = newMagicDamageValue;
 		obj.Init(player.transform,delegate(Collider hitCollider){
 			if(onApplyPoisonMagicEffect!=null)
 			{
-				// newMagicDamageValue is read when the hit happens, so a later plasma or super
-				// cast changes the damage of effects still flying.
-				onApplyPoisonMagicEffect(hitCollider,newMagicDamageValue);
+				onApplyPoisonMagicEffect(hitCollider,damage);
 			}
 		});
 		StartCoroutine (player.GoToIdle(0.001f,true));
@@ -475,10 +474,11 @@ public class PlayerActions : MonoBehaviour {
 		
 		ShootParticleEffect obj = (ShootParticleEffect)Instantiate (player.plasmaEffectPrefab,player.faceTransform.position,Quaternion.identity);
 		obj.effectChildTransform.rotation = player.transform.rotation;
+		int damage = newMagicDamageValue;
 		obj.Init(player.transform,delegate(Collider hitCollider){
 			if(onApplyPlasmaMagicEffect!=null)
 			{
-				onApplyPlasmaMagicEffect(hitCollider,newMagicDamageValue);
+				onApplyPlasmaMagicEffect(hitCollider,damage);
 			}
 		});
 		StartCoroutine (player.GoToIdle(0.001f,true));
@@ -525,6 +525,7 @@ public class PlayerActions : MonoBehaviour {
 		
 		// Three poison shots fanned at 0, -15 and +15 degrees of world yaw.
 		float[] angles = new float[]{0,-15,15};
+		int damage = newMagicDamageValue;
 		for(int i=0;i<3;i++)
 		{
 			ShootParticleEffect obj = (ShootParticleEffect)Instantiate (player.poisonEffectPrefab,player.faceTransform.position,Quaternion.identity);
@@ -535,7 +536,7 @@ public class PlayerActions : MonoBehaviour {
 			obj.Init(player.transform,delegate(Collider hitCollider){
 				if(onApplySuperMagicEffect!=null)
 				{
-					onApplySuperMagicEffect(hitCollider,newMagicDamageValue);
+					onApplySuperMagicEffect(hitCollider,damage);
 				}
 			});
 		}

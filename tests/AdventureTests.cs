@@ -127,9 +127,15 @@ public class AdventureTests
         session.Run("wait 0.3");
         Assert.Contains("messages/messageText: No enemy nearby!", Session.Show());
 
-        // An enemy comes for the player: the call button shows and sends the family at it.
+        // An enemy comes for the player: the call button shows and sends the family at it, once
+        // a member can help.
         Face(Scene<Enemy>("GiantBosses/ClanLeader"), 10f);
         session.Run("wait 1");
+        mate.isHelpful = false;
+        session.Run("call Button@Canvas/game/callButton OnPointerClick null");
+        session.Run("wait 0.3");
+        Assert.Contains("messages/messageText: No family member can help now!", Session.Show());
+        mate.isHelpful = true;
         session.Run("call Button@Canvas/game/callButton OnPointerClick null");
         session.Run("wait 0.3");
         Assert.Contains("messages/messageText: Your family is coming to help!", Session.Show());

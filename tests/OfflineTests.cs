@@ -149,10 +149,13 @@ public class OfflineTests
         Assert.Null(Find("Mushroom1"));
         Assert.True(Hud.thirstSlider.CurrentValue <= thirst);
 
-        // The next mushroom is carried three steps on and laid down in front.
+        // The next mushroom, picked up while Eat is held, ends the eating; it is carried three
+        // steps on and laid down in front.
         PutPlayer(-20f, 43f);
         session.Run("wait 0.1");
+        session.Run("call GameUI OnEatPressed");
         session.Run("call GameUI OnPickUpPressed");
+        Assert.False(Player.isDrinking);
         Assert.Contains("game/dropButton: button", Session.Show());
         session.Run("move 0 3");
         session.Run("wait 1");

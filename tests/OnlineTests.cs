@@ -66,6 +66,12 @@ public class OnlineTests
         Assert.Equal(Constants.EnemyState.kEnemyDead, giant.State);
         Assert.Contains("game/scoreText: Score: 800", Session.Show());
 
+        // Another player joins the running game: no waiting popup covers it. A provoke sent by a
+        // player who has since left changes nothing.
+        Object.FindObjectOfType<PhotonMatchMaker>().OnPhotonPlayerConnected(new PhotonPlayer(false));
+        Assert.DoesNotContain("MatchMakerPopup", Session.Show());
+        giant.GetComponent<PhotonView>().RPC("Provoked", PhotonTargets.All, false, 999);
+
         // Quitting reloads the scene; the room is left on the way and the score submitted.
         string room = PhotonNetwork.room.Name;
         System.IO.TextWriter stdout = System.Console.Out;
