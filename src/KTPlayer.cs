@@ -1569,34 +1569,34 @@ public class KTPlayer : MonoBehaviour
         {
             returnVal = Constants.HelpState.kHelpOn;
 
-            Vector3[] distances = new Vector3[familyMembers.Count];
-            if (distances.Length > 0)
+            Vector3[] offsets = new Vector3[familyMembers.Count];
+            if (offsets.Length > 0)
             {
-                distances[0] = Vector3.left;
+                offsets[0] = Vector3.left;
             }
-            if (distances.Length > 1)
+            if (offsets.Length > 1)
             {
-                distances[1] = Vector3.forward;
+                offsets[1] = Vector3.forward;
             }
-            if (distances.Length > 2)
+            if (offsets.Length > 2)
             {
-                distances[2] = Vector3.right;
+                offsets[2] = Vector3.right;
             }
-            if (distances.Length > 3)
+            if (offsets.Length > 3)
             {
-                distances[3] = Vector3.back;
+                offsets[3] = Vector3.back;
             }
             
-            int countNotNull = 0;
+            int notMovedCount = 0;
             bool isAnyoneHelping = false;
             for (int x = 0; x < familyMembers.Count; x++)
             {
                 // Each member gets an offset by index: left, forward, right, back. With more than
                 // four members, every index past 3 gets Vector3.zero from the array default.
-                bool isNotNull = familyMembers[x].Help(1f, distances[x], closestEnemy.transform);
-                if (!isNotNull)
+                bool wasMovedToPlayer = familyMembers[x].Help(1f, offsets[x], closestEnemy.transform);
+                if (!wasMovedToPlayer)
                 {
-                    countNotNull++;
+                    notMovedCount++;
                 }
 
                 if (familyMembers[x].IsHelping)
@@ -1608,7 +1608,7 @@ public class KTPlayer : MonoBehaviour
             {
                 returnVal = Constants.HelpState.kHelpOn;
             }
-            else if (countNotNull == familyMembers.Count)
+            else if (notMovedCount == familyMembers.Count)
             {
                 returnVal = Constants.HelpState.kHelpNoFamily;
             }
