@@ -1019,8 +1019,7 @@ public class KTPlayer : MonoBehaviour
             {
                 Quaternion rotation = Quaternion.FromToRotation(transform.up, slopeHit.normal);
                 rotation = rotation * myTransform.rotation;
-                var eRot = rotation.eulerAngles;
-                rotation.eulerAngles = new Vector3(eRot.x, rotation.eulerAngles.y, rotation.eulerAngles.z);
+                rotation.eulerAngles = new Vector3(rotation.eulerAngles.x, rotation.eulerAngles.y, rotation.eulerAngles.z);
                 myTransform.rotation = Quaternion.Lerp(myTransform.rotation, rotation, Time.deltaTime * 2f);
             }
             else
