@@ -523,15 +523,15 @@ public static class Controller {
 	/// </summary>
 	public static int GetWiseIndex(int maxCount)
 	{
-		int num = KTPlayerPrefs.GetInt(wiseMessageKey);
+		int currentIndex = KTPlayerPrefs.GetInt(wiseMessageKey);
 
-		int num2 = num + 1;
-		if(num2 > maxCount - 1)
+		int nextIndex = currentIndex + 1;
+		if(nextIndex > maxCount - 1)
 		{
-			num2 = 0;
+			nextIndex = 0;
 		}
-		KTPlayerPrefs.SetInt(wiseMessageKey,num2);
-		return num;
+		KTPlayerPrefs.SetInt(wiseMessageKey,nextIndex);
+		return currentIndex;
 	}
 
 	public static bool CanShowSuperBosses()
@@ -778,15 +778,15 @@ public static class Controller {
 	/// </summary>
 	public static int GetStartClipIndex(int maxClips)
 	{
-		int value = GetValue(startClipKey);
-		int value2 = value;
-		value2++;
-		if(value2 > maxClips - 1)
+		int currentIndex = GetValue(startClipKey);
+		int nextIndex = currentIndex;
+		nextIndex++;
+		if(nextIndex > maxClips - 1)
 		{
-			value2 = 0;
+			nextIndex = 0;
 		}
-		SetValue(startClipKey,value2);
-		return value;
+		SetValue(startClipKey,nextIndex);
+		return currentIndex;
 	}
 
 	/// <summary>
@@ -794,15 +794,15 @@ public static class Controller {
 	/// </summary>
 	public static int GetAttackClipIndex()
 	{
-		int value = GetValue(attackClipKey);
-		int value2 = value;
-		value2++;
-		if(value2 > 2)
+		int currentIndex = GetValue(attackClipKey);
+		int nextIndex = currentIndex;
+		nextIndex++;
+		if(nextIndex > 2)
 		{
-			value2 = 0;
+			nextIndex = 0;
 		}
-		SetValue(attackClipKey,value2);
-		return value;
+		SetValue(attackClipKey,nextIndex);
+		return currentIndex;
 	}
 
 	/// <summary>
