@@ -641,14 +641,14 @@ public static class Controller {
 	/// </summary>
 	public static bool AreAllBossesDefeated()
 	{
-		var enum_ = Enum.GetValues(typeof(Constants.EnemyBossType));
+		var bossTypes = Enum.GetValues(typeof(Constants.EnemyBossType));
 		bool bAns = true;
 		Constants.EnemyBossType [] ignoreTypes = 
 		{
 			Constants.EnemyBossType.kBossRhinoBeetle,
 			Constants.EnemyBossType.kEnemyButterFly
 		};
-		foreach(Constants.EnemyBossType enemyType in enum_)
+		foreach(Constants.EnemyBossType enemyType in bossTypes)
 		{
 			if(!IsBossKilled(enemyType) && (int)enemyType != 0 && 
 				!IsIgnoreable(ignoreTypes,enemyType))// No type for 0
@@ -663,14 +663,14 @@ public static class Controller {
 
 	public static bool AreAllSuperBossesDefeated()
 	{
-		var enum_ = Enum.GetValues(typeof(Constants.EnemyBossType));
+		var bossTypes = Enum.GetValues(typeof(Constants.EnemyBossType));
 		bool bAns = true;
 		Constants.EnemyBossType [] ignoreTypes = 
 		{
 			Constants.EnemyBossType.kBossRhinoBeetle,
 			Constants.EnemyBossType.kEnemyButterFly
 		};
-		foreach(Constants.EnemyBossType enemyType in enum_)
+		foreach(Constants.EnemyBossType enemyType in bossTypes)
 		{
 			if(!IsSuperBossKilled(enemyType) && (int)enemyType != 0 &&
 				!IsIgnoreable(ignoreTypes,enemyType))// No type for 0
@@ -812,9 +812,9 @@ public static class Controller {
 	public static void SetEggLayTime(int eggNumber,int timeToDeduct = 0)
 	{
 		string key = eggTimeKey + eggNumber;
-		int val = GetCurrentTime() + timeToDeduct;
-		SetValue(key,val);
-		SetEggHatchTime(eggNumber,val);
+		int layTime = GetCurrentTime() + timeToDeduct;
+		SetValue(key,layTime);
+		SetEggHatchTime(eggNumber,layTime);
 	}
 
 	public static int GetEggLayTime(int eggNumber)
@@ -830,25 +830,25 @@ public static class Controller {
 	public static void SetEggHatchTime(int eggNumber,int layTime)
 	{
 		string key = eggHatchTimeKey + eggNumber;
-		int val = 0;
+		int hatchTime = 0;
 		switch(eggNumber)
 		{
 		case 1:
-			val = egg1HatchTimeInMinutes;
+			hatchTime = egg1HatchTimeInMinutes;
 			break;
 		case 2:
-			val = egg2HatchTimeInMinutes;
+			hatchTime = egg2HatchTimeInMinutes;
 			break;
 		case 3:
-			val = egg3HatchTimeInMinutes;
+			hatchTime = egg3HatchTimeInMinutes;
 			break;
 		case 4:
-			val = egg4HatchTimeInMinutes;
+			hatchTime = egg4HatchTimeInMinutes;
 			break;
 		}
-		val *= 60;
-		val += layTime;
-		SetValue(key,val);
+		hatchTime *= 60;
+		hatchTime += layTime;
+		SetValue(key,hatchTime);
 	}
 
 	public static int GetEggHatchTime(int eggNumber)
@@ -963,12 +963,12 @@ public static class Controller {
 	/// </summary>
 	public static void SetPlayerAttackType()
 	{
-		int val = 0;
+		int attackType = 0;
 		if(Controller.GetValue(playerAttackKey) == 0)
 		{
-			val = 1;
+			attackType = 1;
 		}
-		SetValue(Controller.playerAttackKey,val);
+		SetValue(Controller.playerAttackKey,attackType);
 	}
 
 	public static int GetRainCount()
@@ -1137,8 +1137,8 @@ public static class Controller {
 	public static bool IsFamilyMemberUnlocked(int num)
 	{
 		string key = familyKey + StableHash(familyKey) + num + num.GetHashCode();
-		int star = GetValue(key);
-		if(star != 0)
+		int value = GetValue(key);
+		if(value != 0)
 		{
 			return true;
 		}
@@ -1156,8 +1156,8 @@ public static class Controller {
 	public static bool IsFamilyMemberKilled(int num)
 	{
 		string key = familyDeathKey + StableHash(familyDeathKey) + num + num.GetHashCode();
-		int star = GetValue(key);
-		if(star != 0)
+		int value = GetValue(key);
+		if(value != 0)
 		{
 			return true;
 		}
@@ -1181,8 +1181,8 @@ public static class Controller {
 	public static bool IsEnemyClanKilled(int num)
 	{
 		string key = enemyClanDeathKey + StableHash(enemyClanDeathKey) + num + num.GetHashCode();
-		int star = GetValue(key);
-		if(star != 0)
+		int value = GetValue(key);
+		if(value != 0)
 		{
 			return true;
 		}
@@ -1212,8 +1212,8 @@ public static class Controller {
 	{
 		string str = "BKDLKas2oepweqwe@@!#@!#_" + type.ToString();
 		string key = str + StableHash(str);
-		int star = GetValue(key);
-		if(star != 0)
+		int value = GetValue(key);
+		if(value != 0)
 		{
 			return true;
 		}
@@ -1240,8 +1240,8 @@ public static class Controller {
 	{
 		string str = "SBKDLKao2pe12op21pwqoeqqWEQWOpoppo_" + type.ToString();;
 		string key = str + StableHash(str);
-		int star = GetValue(key);
-		if(star != 0)
+		int value = GetValue(key);
+		if(value != 0)
 		{
 			return true;
 		}
@@ -1369,8 +1369,8 @@ public static class Controller {
 	/// </summary>
 	public static int GetLevel()
 	{
-		int num = GetTotalCurrency();
-		return (int)(Mathf.Floor(Mathf.Pow(num/(float)levelIncrementScore,1f/exponent)));
+		int totalCurrency = GetTotalCurrency();
+		return (int)(Mathf.Floor(Mathf.Pow(totalCurrency/(float)levelIncrementScore,1f/exponent)));
 	}
 
 	public static int GetCurrentLevelValue()
@@ -1678,8 +1678,8 @@ public static class Controller {
 		for(int i=1;i<=4;i++){
 			ResetEnemyClan(i);
 		}
-		var enum_ = Enum.GetValues(typeof(Constants.EnemyBossType));
-		foreach(Constants.EnemyBossType enemyType in enum_)
+		var bossTypes = Enum.GetValues(typeof(Constants.EnemyBossType));
+		foreach(Constants.EnemyBossType enemyType in bossTypes)
 		{
 			ResetBoss(enemyType);
 			ResetSuperBoss(enemyType);
