@@ -1596,8 +1596,7 @@ public static class Controller {
 	public static int GetCurrentTime()
 	{
 		DateTime epochStart = new System.DateTime(1970, 1, 1, 0,0,0, System.DateTimeKind.Utc);
-		int timestamp = (int) (System.DateTime.UtcNow - epochStart).TotalSeconds;
-		return timestamp;
+		return (int) (System.DateTime.UtcNow - epochStart).TotalSeconds;
 	}
 
 	public static Constants.AdventuresData GetAdventuresData()
