@@ -538,31 +538,31 @@ public class Enemy : MonoBehaviour
 
 	private void CalculateMoveDirection()
 	{
-		Vector3 targetPos = Vector3.zero;
+		Vector3 targetOffset = Vector3.zero;
         if (playerMate == null && playerTransform != null)
         {
-            targetPos = myTransform.position - playerTransform.position;
+            targetOffset = myTransform.position - playerTransform.position;
         }
         else if (playerMate != null)
         {
-        	targetPos = myTransform.position - playerMate.transform.position;
+        	targetOffset = myTransform.position - playerMate.transform.position;
         }
         
-        targetPos.Normalize();
-        Vector3 movement = myTransform.InverseTransformDirection(myTransform.forward);
+        targetOffset.Normalize();
+        Vector3 localForward = myTransform.InverseTransformDirection(myTransform.forward);
         
         // Steering only changes when the normalised offset to the target has a vertical part
         // beyond 0.02; the enemy then veers 0.4 sideways, away from the player's side, otherwise
         // targetDir stays as it was.
-        if (targetPos.y > 0.02f || targetPos.y < -0.02f)
+        if (targetOffset.y > 0.02f || targetOffset.y < -0.02f)
         {
         	if (isPlayerOnLeft())
         	{
-        		targetDir = myTransform.TransformDirection(new Vector3(0.4f, movement.y, movement.z));
+        		targetDir = myTransform.TransformDirection(new Vector3(0.4f, localForward.y, localForward.z));
         	}
         	else
         	{
-        		targetDir = myTransform.TransformDirection(new Vector3(-0.4f, movement.y, movement.z));
+        		targetDir = myTransform.TransformDirection(new Vector3(-0.4f, localForward.y, localForward.z));
         	}
         }
 	}
@@ -666,23 +666,23 @@ public class Enemy : MonoBehaviour
 		RaycastHit hit;
 		Bounds enemyBounds = GetComponent<Collider>().bounds;
 		Ray ray = new Ray(enemyBounds.center, -Vector3.up);
-		float hitDetectDistanceComplement = 5;
+		float probeLengthMultiplier = 5;
 
 		if (isSmall)
 		{
-			hitDetectDistanceComplement = 10;
+			probeLengthMultiplier = 10;
 		}
 		
 		// The ground probe reaches 5 times the collider's vertical extents down, or 10 times for
 		// small enemies; a miss leaves the rotation unchanged.
-		if (Physics.Raycast(ray, out hit, GetComponent<Collider>().bounds.extents.y * hitDetectDistanceComplement))
+		if (Physics.Raycast(ray, out hit, GetComponent<Collider>().bounds.extents.y * probeLengthMultiplier))
 		{
 			if (hit.transform.tag.Equals("Terrain") || hit.transform.tag.Equals("Water"))
 			{
-				Quaternion upDirection = Quaternion.FromToRotation(transform.up, hit.normal) * myTransform.rotation;
-				upDirection.eulerAngles = new Vector3(upDirection.eulerAngles.x, upDirection.eulerAngles.y, upDirection.eulerAngles.z);
+				Quaternion slopeRotation = Quaternion.FromToRotation(transform.up, hit.normal) * myTransform.rotation;
+				slopeRotation.eulerAngles = new Vector3(slopeRotation.eulerAngles.x, slopeRotation.eulerAngles.y, slopeRotation.eulerAngles.z);
 
-				myTransform.rotation = Quaternion.Lerp(myTransform.rotation, upDirection, Time.deltaTime * 10);
+				myTransform.rotation = Quaternion.Lerp(myTransform.rotation, slopeRotation, Time.deltaTime * 10);
 			}
 			else
 			{
@@ -1129,8 +1129,8 @@ public class Enemy : MonoBehaviour
 		    // Init runs on every spawn, so the 35% cut is taken from the damage first set: 100
 		    // becomes 100 - (int)35 = 65 on each Init.
 		    if (baseDamageValue < 0) baseDamageValue = damageValue;
-		    var multiplier = baseDamageValue * 0.35f;
-		    damageValue = baseDamageValue - (int)multiplier;
+		    var damageCut = baseDamageValue * 0.35f;
+		    damageValue = baseDamageValue - (int)damageCut;
 		}
 		
 		if (ragdollSwitcher != null)
@@ -1192,9 +1192,9 @@ public class Enemy : MonoBehaviour
 					{
 						Vector3 newPos = hit.point;
 						myTransform.position = newPos;
-						Quaternion upDirection = Quaternion.FromToRotation(transform.up, hit.normal) * myTransform.rotation;
-						upDirection.eulerAngles = new Vector3(upDirection.eulerAngles.x, upDirection.eulerAngles.y, upDirection.eulerAngles.z);
-						myTransform.rotation = Quaternion.Lerp(myTransform.rotation, upDirection, Time.deltaTime * 10);
+						Quaternion slopeRotation = Quaternion.FromToRotation(transform.up, hit.normal) * myTransform.rotation;
+						slopeRotation.eulerAngles = new Vector3(slopeRotation.eulerAngles.x, slopeRotation.eulerAngles.y, slopeRotation.eulerAngles.z);
+						myTransform.rotation = Quaternion.Lerp(myTransform.rotation, slopeRotation, Time.deltaTime * 10);
 						canInit = true;
 					}
 				} else {
