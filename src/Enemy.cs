@@ -616,8 +616,7 @@ public class Enemy : MonoBehaviour
 
 						if (canAttack)
 						{
-							AnimatorStateInfo animatorState = myAnimator.GetCurrentAnimatorStateInfo(0);
-							if (!animatorState.IsName("Attack"))
+							if (!myAnimator.GetCurrentAnimatorStateInfo(0).IsName("Attack"))
 							{
 								myAnimator.SetTrigger("Attack");
 							}
@@ -1190,8 +1189,7 @@ public class Enemy : MonoBehaviour
 					}
 					else
 					{
-						Vector3 newPos = hit.point;
-						myTransform.position = newPos;
+						myTransform.position = hit.point;
 						Quaternion slopeRotation = Quaternion.FromToRotation(transform.up, hit.normal) * myTransform.rotation;
 						slopeRotation.eulerAngles = new Vector3(slopeRotation.eulerAngles.x, slopeRotation.eulerAngles.y, slopeRotation.eulerAngles.z);
 						myTransform.rotation = Quaternion.Lerp(myTransform.rotation, slopeRotation, Time.deltaTime * 10);
