@@ -8,16 +8,14 @@ public class NetworkEnemyGenerator : MonoBehaviour {
 
     void GenerateGiantEnemies()
     {
-        int index;
         Transform spawnPoint;
 
         for (int i = 0; i < giantSpawnPoints.Length; i++)
         {
             spawnPoint = giantSpawnPoints[i];
-            index = i;
 
             Vector3 position = spawnPoint.position;
-            GameObject enemyObj = PhotonNetwork.InstantiateSceneObject("GiantBosses/Giant_" + (index + 1).ToString(), position, Quaternion.identity, 0, null);
+            GameObject enemyObj = PhotonNetwork.InstantiateSceneObject("GiantBosses/Giant_" + (i + 1).ToString(), position, Quaternion.identity, 0, null);
             PhotonMatchMaker.SharedInstance().AddEnemy(enemyObj.GetComponent<NetworkEnemy>());
         }
     }
