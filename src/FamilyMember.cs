@@ -203,10 +203,10 @@ public class FamilyMember : MonoBehaviour
 
             float attackDistance = 5.0f;
 
-            float d = Vector3.Distance(targetPos, myTransform.position);
+            float distance = Vector3.Distance(targetPos, myTransform.position);
             // Inside 5 units the member stops and attacks. Between 5 and 10 it moves at 75% speed
             // so it doesn't overshoot, and beyond 10 at full speed.
-            if (d < attackDistance)
+            if (distance < attackDistance)
             {
                 StartAttacking();
             }
@@ -215,7 +215,7 @@ public class FamilyMember : MonoBehaviour
                 Vector3 newDir = Vector3.Normalize(targetPos - myTransform.position);
                 newDir.y = 0.0f;
                 myTransform.forward = Vector3.Slerp(myTransform.forward, newDir, Time.fixedDeltaTime * 5.0f);
-                if (d < 10.0f)
+                if (distance < 10.0f)
                 {
                     newVelocity = myTransform.forward * speed * 0.75f * Time.fixedDeltaTime;
                 }
@@ -257,10 +257,10 @@ public class FamilyMember : MonoBehaviour
             Vector3 newVelocity = Vector3.zero;
             Vector3 targetPos = GameController.SharedController().player.homeTransform.position;
 
-            float d = 2.0f;
+            float arriveDistance = 2.0f;
 
             float myDistance = Vector3.Distance(targetPos, myTransform.position);
-            if (myDistance < d)
+            if (myDistance < arriveDistance)
             {
                 BecomeIdle();
             }
@@ -288,8 +288,8 @@ public class FamilyMember : MonoBehaviour
                 }
                 else
                 {
-                    bool isDead = targetTransform.GetComponent<Enemy>().IsHealthZero;
-                    if (isDead == true)
+                    bool isTargetDead = targetTransform.GetComponent<Enemy>().IsHealthZero;
+                    if (isTargetDead == true)
                     {
                         BecomeIdle(true);
                     }
@@ -488,9 +488,9 @@ public class FamilyMember : MonoBehaviour
         // obstacles in front are caught.
         float heightChange = -myCollider.bounds.extents.y / 2.0f;
 
-        bool shouldRaycast = Physics.Raycast(new Vector3(myCollider.bounds.center.x, myCollider.bounds.center.y + heightChange, myCollider.bounds.center.z), transform.forward, out hit, 2.0f);
+        bool hasHit = Physics.Raycast(new Vector3(myCollider.bounds.center.x, myCollider.bounds.center.y + heightChange, myCollider.bounds.center.z), transform.forward, out hit, 2.0f);
 
-        if (shouldRaycast == true)
+        if (hasHit == true)
         {
             if (hit.transform.GetComponent<Enemy>() == true || hit.transform.CompareTag("Tree"))
             {
@@ -527,8 +527,8 @@ public class FamilyMember : MonoBehaviour
                             }
                             else
                             {
-                                bool isDead = targetTransform.GetComponent<Enemy>().IsHealthZero;
-                                if (isDead == true)
+                                bool isTargetDead = targetTransform.GetComponent<Enemy>().IsHealthZero;
+                                if (isTargetDead == true)
                                 {
                                     BecomeIdle(true);
                                 }
@@ -556,8 +556,8 @@ public class FamilyMember : MonoBehaviour
                 }
                 else
                 {
-                    bool isDead = targetTransform.GetComponent<Enemy>().IsHealthZero;
-                    if (isDead == true)
+                    bool isTargetDead = targetTransform.GetComponent<Enemy>().IsHealthZero;
+                    if (isTargetDead == true)
                     {
                         BecomeIdle(true);
                     }
@@ -724,8 +724,8 @@ public class FamilyMember : MonoBehaviour
 
     public void UnlockOnly()
     {
-        bool isShownEnd = Controller.UnlockFamilyMember(familyNumber);
-        if (isShownEnd == true)
+        bool areAllFound = Controller.UnlockFamilyMember(familyNumber);
+        if (areAllFound == true)
         {
             GameController.SharedController().ShowTipText("All Family Members Found!", 3.0f);
         }
@@ -941,10 +941,10 @@ public class FamilyMember : MonoBehaviour
             // view.
             if (myDistance > 20.0f)
             {
-                Renderer myRendrerer = GetComponentInChildren<Renderer>();
-                if (myRendrerer)
+                Renderer myRenderer = GetComponentInChildren<Renderer>();
+                if (myRenderer)
                 {
-                    if (myRendrerer.isVisible == false)
+                    if (myRenderer.isVisible == false)
                     {
                         PlaceAtBack(GameController.SharedController().enemyGenerator.placementDifference / 5.0f, GameController.SharedController().player.transform.position.y + 500.0f);
                     }
@@ -995,7 +995,7 @@ public class FamilyMember : MonoBehaviour
             return false;
         }
 
-        bool setDisable = false;
+        bool isRepositioned = false;
         if (canHelp == true)
         {
             if (state == Constants.FamilyMemberState.kFamilyMemberFree || state == Constants.FamilyMemberState.kFamilyMemberRunningBack || state == Constants.FamilyMemberState.kFamilyMemberFollow)
@@ -1014,7 +1014,7 @@ public class FamilyMember : MonoBehaviour
                         if (childRenderer.isVisible == false)
                         {
 
-                            setDisable = true;
+                            isRepositioned = true;
                             SetHelpingPosition();
 
                         }
@@ -1032,7 +1032,7 @@ public class FamilyMember : MonoBehaviour
                 canReturnBack = true;
             }
         }
-        return setDisable;
+        return isRepositioned;
     }
 
     public void ApplyDamage()
