@@ -213,10 +213,10 @@ public class Helper : MonoBehaviour
 
 				float attackRange = 5;
 
-				float attackDistance = Vector3.Distance(newEnemyPos, myTransform.position);
+				float enemyDistance = Vector3.Distance(newEnemyPos, myTransform.position);
 
 				// Within 5 units the soldier stops, halts the enemy and switches to attacking.
-				if(attackDistance < attackRange)
+				if(enemyDistance < attackRange)
 				{
 					myRigidbody.velocity = Vector3.zero;
 
@@ -238,7 +238,7 @@ public class Helper : MonoBehaviour
 					// the new direction.
 					myTransform.forward = Vector3.Slerp(myTransform.forward, dir, Time.fixedDeltaTime * 5);
 
-					if(attackDistance < 10)
+					if(enemyDistance < 10)
 					{
 						// when it's near enemy
 						velocity = myTransform.forward * speed * 0.75f * Time.fixedDeltaTime;
@@ -575,11 +575,11 @@ public class Helper : MonoBehaviour
 			if (hit.transform.tag.Equals ("Terrain")) {
 				// Aligns the ant's up to the ground normal and blends toward it at twice deltaTime
 				// per frame.
-				Quaternion temp = Quaternion.FromToRotation (transform.up, hit.normal) * myTransform.rotation;
+				Quaternion targetRotation = Quaternion.FromToRotation (transform.up, hit.normal) * myTransform.rotation;
 				
-				temp.eulerAngles = new Vector3 (temp.eulerAngles.x, temp.eulerAngles.y, temp.eulerAngles.z);
+				targetRotation.eulerAngles = new Vector3 (targetRotation.eulerAngles.x, targetRotation.eulerAngles.y, targetRotation.eulerAngles.z);
 				
-				myTransform.rotation = Quaternion.Lerp (myTransform.rotation, temp, Time.deltaTime * 2);
+				myTransform.rotation = Quaternion.Lerp (myTransform.rotation, targetRotation, Time.deltaTime * 2);
 			} else {
 				myTransform.localEulerAngles = new Vector3(0, myTransform.localEulerAngles.y, 0);
 			}
