@@ -55,7 +55,7 @@ public class PlayerActions : MonoBehaviour {
 
 		// The ball starts parented to the throw hand at local zero, so it spawns exactly at the
 		// hand before Throw launches it.
-		MagicBall fireballObj = (MagicBall)Instantiate (player.fireballPrefab);
+		MagicBall fireballObj = Instantiate (player.fireballPrefab);
 		fireballObj.transform.parent = player.throwHandTransform;
 		fireballObj.transform.localPosition = new Vector3 (0f, 0f, 0f);
 		// Forward the ball's hits through this component's event so listeners only need to
@@ -76,16 +76,16 @@ public class PlayerActions : MonoBehaviour {
 	{
 		player.model.GetComponent<PlayerModel>().onThrow -= ReleaseIceBall;
 
-		MagicBall fireballObj = (MagicBall)Instantiate (player.iceballPrefab);
-		fireballObj.transform.parent = player.throwHandTransform;
-		fireballObj.transform.localPosition = new Vector3 (0f, 0f, 0f);
-		fireballObj.onApplyDamage = delegate(Collider[] hitColliders,int damage) {
+		MagicBall iceballObj = Instantiate (player.iceballPrefab);
+		iceballObj.transform.parent = player.throwHandTransform;
+		iceballObj.transform.localPosition = new Vector3 (0f, 0f, 0f);
+		iceballObj.onApplyDamage = delegate(Collider[] hitColliders,int damage) {
 			if(onApplyFrostBallEffect!=null)
 			{
 				onApplyFrostBallEffect(hitColliders,damage);
 			}
 		};
-		fireballObj.Throw (transform,frostBallDamageValue,1000f);
+		iceballObj.Throw (transform,frostBallDamageValue,1000f);
 		StartCoroutine (player.GoToIdle(0.001f,true));
 	}
 
@@ -419,12 +419,12 @@ public class PlayerActions : MonoBehaviour {
 		handler.poisonLaunchEffect.transform.localEulerAngles = new Vector3(0f,180f,0f);
 		handler.poisonLaunchEffect.SetActive(true);
 
-		ShootParticleEffect obj = (ShootParticleEffect)Instantiate (player.poisonEffectPrefab,player.faceTransform.position,Quaternion.identity);
-		obj.effectChildTransform.rotation = player.transform.rotation;
+		ShootParticleEffect shot = Instantiate (player.poisonEffectPrefab,player.faceTransform.position,Quaternion.identity);
+		shot.effectChildTransform.rotation = player.transform.rotation;
 		// The damage is taken at release, so a later plasma or super cast does not change the
 		// damage of effects still flying.
 		int damage = newMagicDamageValue;
-		obj.Init(player.transform,delegate(Collider hitCollider){
+		shot.Init(player.transform,delegate(Collider hitCollider){
 			if(onApplyPoisonMagicEffect!=null)
 			{
 				onApplyPoisonMagicEffect(hitCollider,damage);
@@ -472,10 +472,10 @@ public class PlayerActions : MonoBehaviour {
 		handler.plasmaLaunchEffect.transform.localEulerAngles = new Vector3(0f,180f,0f);
 		handler.plasmaLaunchEffect.SetActive(true);
 		
-		ShootParticleEffect obj = (ShootParticleEffect)Instantiate (player.plasmaEffectPrefab,player.faceTransform.position,Quaternion.identity);
-		obj.effectChildTransform.rotation = player.transform.rotation;
+		ShootParticleEffect shot = Instantiate (player.plasmaEffectPrefab,player.faceTransform.position,Quaternion.identity);
+		shot.effectChildTransform.rotation = player.transform.rotation;
 		int damage = newMagicDamageValue;
-		obj.Init(player.transform,delegate(Collider hitCollider){
+		shot.Init(player.transform,delegate(Collider hitCollider){
 			if(onApplyPlasmaMagicEffect!=null)
 			{
 				onApplyPlasmaMagicEffect(hitCollider,damage);
@@ -528,12 +528,12 @@ public class PlayerActions : MonoBehaviour {
 		int damage = newMagicDamageValue;
 		for(int i=0;i<3;i++)
 		{
-			ShootParticleEffect obj = (ShootParticleEffect)Instantiate (player.poisonEffectPrefab,player.faceTransform.position,Quaternion.identity);
-			obj.effectChildTransform.rotation = player.transform.rotation;
+			ShootParticleEffect shot = Instantiate (player.poisonEffectPrefab,player.faceTransform.position,Quaternion.identity);
+			shot.effectChildTransform.rotation = player.transform.rotation;
 			// Setting world euler angles overrides orientation from the player, so the spread is
 			// not relative to facing; only the child keeps player rotation.
-			obj.transform.eulerAngles = new Vector3(0f,angles[i],0f);
-			obj.Init(player.transform,delegate(Collider hitCollider){
+			shot.transform.eulerAngles = new Vector3(0f,angles[i],0f);
+			shot.Init(player.transform,delegate(Collider hitCollider){
 				if(onApplySuperMagicEffect!=null)
 				{
 					onApplySuperMagicEffect(hitCollider,damage);
