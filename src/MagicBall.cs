@@ -39,11 +39,11 @@ public class MagicBall : MonoBehaviour {
 		if (tempDamage > 0) {
 			// Example: damageValue 20 with stamina 4 gives 20*2*4*0.25 = 40. Zero or negative
 			// damage skips the hit check entirely.
-			int k = (int)(tempDamage * 2 * Controller.GetStaminaPoints() * 0.25f);
+			int damage = (int)(tempDamage * 2 * Controller.GetStaminaPoints() * 0.25f);
 			Collider[] hits = Physics.OverlapSphere (GetComponent<Collider> ().bounds.center, GameController.SharedController ().player.attackRadius * 3, GameController.SharedController ().player.onlineEnemyLayer.value);
             if (onApplyDamage != null)
             {
-                onApplyDamage(hits, k);
+                onApplyDamage(hits, damage);
             }
 		}
 
