@@ -117,12 +117,12 @@ public class MagicSpellButton : MonoBehaviour
     /// </summary>
     public static void UpdateMagicSpellCount(MagicType mType, int count)
     {
-        int val = GetMagicSpellCount(mType) + count;
-        if (val < 0)
+        int newCount = GetMagicSpellCount(mType) + count;
+        if (newCount < 0)
         {
-            val = 0;
+            newCount = 0;
         }
-        PlayerPrefs.SetInt(magicSpellKey + mType, val);
+        PlayerPrefs.SetInt(magicSpellKey + mType, newCount);
         PlayerPrefs.Save();
     }
 }
