@@ -45,7 +45,7 @@ public class ShootParticleEffect : MonoBehaviour
         if (other.GetComponent<Enemy>() || (other.GetComponent<NetworkCharacter>() && playerTransform.position != other.transform.position))
         {
 
-            GameObject effect = Instantiate(explosionEffect) as GameObject;
+            GameObject effect = Instantiate(explosionEffect);
             effect.transform.position = myTransform.position;
             effect.transform.forward = myTransform.forward;
 
