@@ -370,8 +370,7 @@ public class NetworkCharacter : Photon.MonoBehaviour {
 
 	void MagicFireBall () {
 		if (photonView.isMine) {
-			int damageValue = player.damageValue;
-			photonView.RPC ("ApplyFireBall", PhotonTargets.All, damageValue);
+			photonView.RPC ("ApplyFireBall", PhotonTargets.All, player.damageValue);
 		}
 	}
 
@@ -388,8 +387,7 @@ public class NetworkCharacter : Photon.MonoBehaviour {
 
 	void MagicFrostBall () {
 		if (photonView.isMine) {
-			int damageValue = player.damageValue;
-			photonView.RPC ("ApplyFrostBall", PhotonTargets.All, damageValue);
+			photonView.RPC ("ApplyFrostBall", PhotonTargets.All, player.damageValue);
 		}
 	}
 
@@ -418,8 +416,7 @@ public class NetworkCharacter : Photon.MonoBehaviour {
 
 	void MagicPoision () {
 		if (photonView.isMine) {
-			int damageValue = player.damageValue;
-			photonView.RPC ("ApplyMagicPoison", PhotonTargets.All, damageValue);
+			photonView.RPC ("ApplyMagicPoison", PhotonTargets.All, player.damageValue);
 		}
 	}
 
@@ -435,8 +432,7 @@ public class NetworkCharacter : Photon.MonoBehaviour {
 
 	void MagicPlasma () {
 		if (photonView.isMine) {
-			int damageValue = player.damageValue;
-			photonView.RPC ("ApplyMagicPlasma", PhotonTargets.All, damageValue);
+			photonView.RPC ("ApplyMagicPlasma", PhotonTargets.All, player.damageValue);
 		}
 	}
 
@@ -452,8 +448,7 @@ public class NetworkCharacter : Photon.MonoBehaviour {
 
 	void MagicSuper () {
 		if (photonView.isMine) {
-			int damageValue = player.damageValue;
-			photonView.RPC ("ApplyMagicSuper", PhotonTargets.All, damageValue);
+			photonView.RPC ("ApplyMagicSuper", PhotonTargets.All, player.damageValue);
 		}
 	}
 
@@ -489,8 +484,7 @@ public class NetworkCharacter : Photon.MonoBehaviour {
 
 	void OnStartFeetBurn () {
 		if (photonView.isMine) {
-			int feetBurnDamage = (int)(player.damageValue * 0.25f);
-			feetBurningDamageValue = feetBurnDamage;
+			feetBurningDamageValue = (int)(player.damageValue * 0.25f);
 			InvokeRepeating ("ApplyDamageToSelf", 2, 2);
 			photonView.RPC ("StartBurning", PhotonTargets.AllViaServer);
 		}
