@@ -101,8 +101,8 @@ public class PhotonMatchMaker : Photon.PunBehaviour {
 
 	void CheckForGameStart(bool isMe) {
 		int playerCount = PhotonNetwork.room.PlayerCount;
-		int maxPlayers = PhotonNetwork.room.MaxPlayers;
-		int neededPlayers = maxPlayers - playerCount;
+		int roomMaxPlayers = PhotonNetwork.room.MaxPlayers;
+		int neededPlayers = roomMaxPlayers - playerCount;
 		string playerWord = "Player";
 		if (neededPlayers > 1) {
 			playerWord = "Players";		
@@ -126,8 +126,7 @@ public class PhotonMatchMaker : Photon.PunBehaviour {
         matchMakerPopup.ShowLeaveButton(false);
         matchMakerPopup.ShowCloseButton(false);
 		PhotonPlayer[] players = PhotonNetwork.playerList;
-		var playersList = players.ToList ();
-		players = playersList.OrderBy(p => p.ID).ToArray ();
+		players = players.ToList ().OrderBy(p => p.ID).ToArray ();
 		int myIndex = 0;
 		for (int i = 0; i < players.Length; i++) {
 			if (players [i].IsLocal) {
@@ -138,16 +137,16 @@ public class PhotonMatchMaker : Photon.PunBehaviour {
 		Camera.main.GetComponent<AudioListener> ().enabled = false;
 		PlayerSpawnPoint[] spawnPoints = GameController.SharedController ().spawnPoints;
 		Vector3 position = spawnPoints [myIndex].transform.position + new Vector3 (0f, 2f, 0f);
-		int viewID = players [myIndex].ID;
+		int playerId = players [myIndex].ID;
 
 		int textureIndex = Controller.GetTextureIndex (0);
 		int tatooIndex = Controller.GetTatooIndex (0);
 		int strength = Controller.GetStrength ();
-		string name = Controller.GetUserName ();
+		string userName = Controller.GetUserName ();
         
-		myId = viewID;
+		myId = playerId;
 
-        GameObject playerObj = PhotonNetwork.Instantiate(GameController.SharedController().CurrentSkin + "/Player", position, Quaternion.identity, 0, new object[] {textureIndex, tatooIndex, strength, name, PhotonNetwork.player.UserId});
+        GameObject playerObj = PhotonNetwork.Instantiate(GameController.SharedController().CurrentSkin + "/Player", position, Quaternion.identity, 0, new object[] {textureIndex, tatooIndex, strength, userName, PhotonNetwork.player.UserId});
         GameController.SharedController ().StartOnlineGame(true);
         GameController.SharedController ().InitializeItems (playerObj.GetComponent<KTPlayer>(), true);
 		GameController.SharedController ().surpriseObjectController.SetupStartingMagicItem (playerObj.GetComponent<KTPlayer> ());
@@ -160,7 +159,7 @@ public class PhotonMatchMaker : Photon.PunBehaviour {
 			GetComponent<NetworkFoodConfigurer> ().ConfigureFoodItems ();
 		}
 		isGameInProgress = true;
-	    PhotonNetwork.player.NickName = name;
+	    PhotonNetwork.player.NickName = userName;
 	}
 
 	void JoinRandomRoom () {
