@@ -208,12 +208,11 @@ public class BattlesController : MonoBehaviour
         return message;
     }
 
-    string ToSentence(string Input)
+    string ToSentence(string input)
     {
-        string Output = Input;
         // Inserts a space before every capital after the first character, e.g. "FireDragon"
         // becomes "Fire Dragon".
-        return new String(Output.SelectMany((c, i) => i > 0 && Char.IsUpper(c) ? new char[] { ' ', c } : new char[] { c }).ToArray());
+        return new String(input.SelectMany((c, i) => i > 0 && Char.IsUpper(c) ? new char[] { ' ', c } : new char[] { c }).ToArray());
     }
 
     /// <summary>
