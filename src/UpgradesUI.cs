@@ -133,9 +133,9 @@ public class UpgradesUI : BaseUIPanel
         adventurePointsText.text = Controller.GetCurrency().ToString("n0");
 
         // Ten points fill a bar, e.g. 4 attack points gives 0.4.
-        attackSlider.fillAmount = (float)((float)Controller.GetAttackPoints () / 10);
-        strengthSlider.fillAmount = (float)((float)Controller.GetStrengthPoints () / 10);
-        staminaSlider.fillAmount = (float)((float)Controller.GetStaminaPoints () / 10);
+        attackSlider.fillAmount = (float)Controller.GetAttackPoints () / 10;
+        strengthSlider.fillAmount = (float)Controller.GetStrengthPoints () / 10;
+        staminaSlider.fillAmount = (float)Controller.GetStaminaPoints () / 10;
 
         strengthUpgradeText.text = Controller.GetStrengthUpgradePrice().ToString() + " AP";
         attackUpgradeText.text = Controller.GetAttackUpgradePrice().ToString() + " AP";
