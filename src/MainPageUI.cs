@@ -155,9 +155,7 @@ public class MainPageUI : BaseUIPanel
 
     public void UpdateUI()
     {
-        string name = Controller.GetUserName();
-
-        nameTextField.text = name;
+        nameTextField.text = Controller.GetUserName();
 
         if(levelText != null)
         {
