@@ -97,11 +97,11 @@ public class InteractableItemsController : MonoBehaviour
 		// If no prefab matches, no invasion is started.
 		if(prefabToSend != null)
 		{
-			GameObject g = new GameObject{name = "InvasionController"};
+			GameObject invasionObject = new GameObject{name = "InvasionController"};
 
-			InvasionController cont = g.AddComponent<InvasionController>();
+			InvasionController invasionController = invasionObject.AddComponent<InvasionController>();
 
-			cont.Init(prefabToSend, totalCount);
+			invasionController.Init(prefabToSend, totalCount);
 		}
 
 	}
