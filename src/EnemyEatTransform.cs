@@ -21,9 +21,9 @@ public class EnemyEatTransform : MonoBehaviour
 	/// <summary>
 	/// The corpse is placed at the pick-up point and parented beside it, so it is carried along.
 	/// </summary>
-	public void SetPickUpPosition(Transform t)
+	public void SetPickUpPosition(Transform pickUpPoint)
 	{
-		transform.position = t.position;
-		transform.SetParent(t.parent);
+		transform.position = pickUpPoint.position;
+		transform.SetParent(pickUpPoint.parent);
 	}
 }
