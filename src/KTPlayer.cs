@@ -1309,7 +1309,7 @@ public class KTPlayer : MonoBehaviour
     
     public void AttackComplete()
     {
-        model.GetComponent<PlayerModel>().onCompleteAttackComplete -= AttackComplete;
+        model.GetComponent<PlayerModel>().onAttackComplete -= AttackComplete;
         StartCoroutine(GoToIdle(0.001f, true));
     }
 

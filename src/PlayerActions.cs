@@ -274,7 +274,7 @@ public class PlayerActions : MonoBehaviour {
 			// Play SOUND
 			player.PlayAttackSound ();
 			// AttackComplete is added on each attack and is not removed here.
-			player.model.GetComponent<PlayerModel>().onCompleteAttackComplete += player.AttackComplete;
+			player.model.GetComponent<PlayerModel>().onAttackComplete += player.AttackComplete;
 
 			return hitColliders;
 		}

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class PlayerModel : MonoBehaviour {
     
-	public System.Action onCompleteAttackComplete;
+	public System.Action onAttackComplete;
 	public System.Action onThrow;
 	public System.Action onJumpComplete;
 	public System.Action onEatComplete;
@@ -16,9 +16,9 @@ public class PlayerModel : MonoBehaviour {
 
 	private void AttackComplete()
 	{
-		if(onCompleteAttackComplete != null)
+		if(onAttackComplete != null)
 		{
-			onCompleteAttackComplete();
+			onAttackComplete();
 		}
 	}
 
