@@ -1196,9 +1196,7 @@ public static class Controller {
 	{
 		if(!IsBossKilled(type))
 		{
-			// The literal duplicates bossDeathKey; IsBossKilled and ResetBoss build the same
-			// string, so all three must change together or defeats stop being found.
-			string str = "BKDLKas2oepweqwe@@!#@!#_" + type.ToString();
+			string str = bossDeathKey + "_" + type.ToString();
 			string key = str + StableHash(str);
 			SetValue(key,-1);
 			CheckForWonGame(Constants.BossCategory.kBossNormal);
@@ -1210,7 +1208,7 @@ public static class Controller {
 	
 	public static bool IsBossKilled(Constants.EnemyBossType type)
 	{
-		string str = "BKDLKas2oepweqwe@@!#@!#_" + type.ToString();
+		string str = bossDeathKey + "_" + type.ToString();
 		string key = str + StableHash(str);
 		int value = GetValue(key);
 		if(value != 0)
@@ -1224,9 +1222,7 @@ public static class Controller {
 	{
 		if(!IsSuperBossKilled(type))
 		{
-			// The literal duplicates superBossDeathKey and must stay identical in
-			// IsSuperBossKilled and ResetSuperBoss.
-			string str = "SBKDLKao2pe12op21pwqoeqqWEQWOpoppo_" + type.ToString();;
+			string str = superBossDeathKey + "_" + type.ToString();
 			string key = str + StableHash(str);
 			SetValue(key,-1);
 			CheckForWonGame(Constants.BossCategory.kBossSuper);
@@ -1238,7 +1234,7 @@ public static class Controller {
 	
 	public static bool IsSuperBossKilled(Constants.EnemyBossType type)
 	{
-		string str = "SBKDLKao2pe12op21pwqoeqqWEQWOpoppo_" + type.ToString();;
+		string str = superBossDeathKey + "_" + type.ToString();
 		string key = str + StableHash(str);
 		int value = GetValue(key);
 		if(value != 0)
@@ -1658,13 +1654,13 @@ public static class Controller {
 		SetValue(key,0);
 	}
 	static void ResetBoss(Constants.EnemyBossType type){
-		string str = "BKDLKas2oepweqwe@@!#@!#_" + type.ToString();
+		string str = bossDeathKey + "_" + type.ToString();
 		string key = str + StableHash(str);
 		SetValue(key,0);
 	}
 	
 	static void ResetSuperBoss(Constants.EnemyBossType type){
-		string str = "SBKDLKao2pe12op21pwqoeqqWEQWOpoppo_" + type.ToString();;
+		string str = superBossDeathKey + "_" + type.ToString();
 		string key = str + StableHash(str);
 		SetValue(key,0);
 	}
